@@ -1,5 +1,4 @@
 using IS.DaldeNia.Platform.Core.Data;
-using IS.DaldeNia.Platform.DAL.Common.NS.Dao;
 using System;
 using System.Collections.Generic;
 using System.Linq;

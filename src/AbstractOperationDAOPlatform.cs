@@ -4,20 +4,11 @@ using System.Data.Entity;
 using System.Linq;
 using System.Transactions;
 using IS.DaldeNia.DAL.Common;
-using IS.DaldeNia.DAL.HumanResources;
 using IS.DaldeNia.DAL.Operation;
-using IS.DaldeNia.DAL.SpecialDoc;
-using IS.DaldeNia.DaldeNia.Platform.DAL.Common.Operation;
-using IS.DaldeNia.DaldeNia.Platform.DAL.Common;
 using IS.DaldeNia.Platform.Common;
 using IS.DaldeNia.Platform.Common.Delegates;
 using IS.DaldeNia.Platform.Core.Data;
 using IS.DaldeNia.Platform.Core.Data.Interface;
-using IS.DaldeNia.Platform.DAL.Common.Mapping;
-using IS.DaldeNia.Platform.DAL.Common.RegionCollateralAccount;
-using IS.DaldeNia.Platform.DAL.Common.SpecialDoc;
-using IS.DaldeNia.Platform.DAL.Common.SpecialDocBlock;
-using IS.DaldeNia.Platform.DAL.Common.Submitted;
 using IS.DaldeNia.Platform.DAL.Operation;
 
 namespace IS.DaldeNia.Platform.DAL.Common

@@ -1,4 +1,3 @@
-using IS.DaldeNia.Configurations;
 using IS.DaldeNia.Platform.Core.Data;
 using System;
 using System.Collections.Generic;

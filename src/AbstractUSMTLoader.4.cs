@@ -12,7 +12,7 @@ using System.Data;
 
 namespace IS.DaldeNia.Platform.DAL.Common
 {
-    public abstract class AbstractUSMTLoader
+    public abstract partial class AbstractUSMTLoader
     {
         /// <summary>
         ///  загрузка машин

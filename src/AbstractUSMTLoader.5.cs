@@ -3,7 +3,6 @@ using System.Linq;
 using System.Linq.Expressions;
 using IS.DaldeNia.Platform.Common;
 using IS.DaldeNia.Platform.Core.Data;
-using IS.DaldeNia.Platform.Core.ShareData;
 
 namespace IS.DaldeNia.Platform.DAL.Common
 {

@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
 using IS.DaldeNia.Platform.Core.Data;
-using IS.DaldeNia.Platform.DAL.Surat;
-using IS.DaldeNia.Platform.Extensions;
 
 namespace IS.DaldeNia.Platform.DAL.Common
 {

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using System.Data.Objects;
+using System.Data.Entity.Core.Objects;
 using System.Linq;
 using System.Windows.Forms;
 using IS.DaldeNia.Platform.Core.Data;

@@ -18,7 +18,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
     /// containing "undefined", then defaultSortString is used. With both blank the query is
     /// returned unordered.
     /// </summary>
-    public static IQueryable<T> OrderDynamic<T>(this IQueryable<T> list, string sortString, string defaultSortString) where T : Core.DomainObject
+    public static IQueryable<T> OrderDynamic<T>(this IQueryable<T> list, string sortString, string defaultSortString) where T : Core.Data.DomainObject
     {
       if (!string.IsNullOrWhiteSpace(sortString) || !string.IsNullOrWhiteSpace(defaultSortString))
       {
@@ -57,7 +57,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
     /// Builds one Where from all filters joined with AndAlso; each key is a dotted property path
     /// and searchByType picks the comparison per key, defaulting to CONTAINS.
     /// </summary>
-    public static IQueryable<T> WhereDynamic<T>(this IQueryable<T> list, IDictionary<string, SearchItem> searchBy, IDictionary<string, string> searchByType) where T : Core.DomainObject
+    public static IQueryable<T> WhereDynamic<T>(this IQueryable<T> list, IDictionary<string, SearchItem> searchBy, IDictionary<string, string> searchByType) where T : Core.Data.DomainObject
     {
       if (searchBy != null && searchBy.Count > 0)
       {
@@ -190,7 +190,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
     /// Complex sums the named property and returns 0 unless its type is int, double or decimal;
     /// Simple returns a row count only when Name is "Count", otherwise 0.
     /// </summary>
-    public static decimal SumDynamic<T>(this IQueryable<T> list, SummaryQueryParam summaryParam) where T : Core.DomainObject
+    public static decimal SumDynamic<T>(this IQueryable<T> list, SummaryQueryParam summaryParam) where T : Core.Data.DomainObject
     {
       var hasKeyMethodName = "Sum";
       var hasKeyMethodName2 = "Count";
@@ -254,7 +254,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
     /// <param name="propertyName">Имя свойства.</param>
     /// <param name="keyType">Тип свойства.</param>
     /// <returns>Параметризованное выражение типа x => x.Key.</returns>
-    static Expression GetSortExpression<T>(string propertyName, out Type keyType) where T : Core.DomainObject
+    static Expression GetSortExpression<T>(string propertyName, out Type keyType) where T : Core.Data.DomainObject
     {
       Type t = typeof(T);
       ParameterExpression parameterX = Expression.Parameter(t, "x");
@@ -352,7 +352,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
         // StringConvert has separate decimal and decimal? overloads, so the argument type must
         // match the property exactly.
         Type type = propertyType.FullName.IndexOf("System.Nullable") > -1 ? typeof(decimal?) : typeof(decimal);
-        MethodInfo stringConvertMethodInfo = typeof(System.Data.Objects.SqlClient.SqlFunctions).GetMethod("StringConvert", new Type[] { type, typeof(int?), typeof(int?) });
+        MethodInfo stringConvertMethodInfo = typeof(System.Data.Entity.SqlServer.SqlFunctions).GetMethod("StringConvert", new Type[] { type, typeof(int?), typeof(int?) });
 
         // Formats to width 10 with 2 decimals, so 5.5 becomes "      5.50"; values needing more
         // than 10 characters turn into asterisks.
@@ -382,7 +382,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
       }
       else
         expressionBegin = Expression.Call(
-            Expression.Call(typeof(System.Data.Objects.SqlClient.SqlFunctions).GetMethod("StringConvert", new Type[] { typeof(double?) }), Expression.Convert(property, typeof(double?))),
+            Expression.Call(typeof(System.Data.Entity.SqlServer.SqlFunctions).GetMethod("StringConvert", new Type[] { typeof(double?) }), Expression.Convert(property, typeof(double?))),
             method,
             Expression.Constant(searchValue)
         );

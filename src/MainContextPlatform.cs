@@ -1,7 +1,7 @@
 namespace IS.DaldeNia.Platform.DAL.Common
 {
     using System.Collections.Generic;
-    using System.Data.Objects;
+    using System.Data.Entity.Core.Objects;
     using System.Data.Entity.Infrastructure;
     using System.Reflection;
     using IS.DaldeNia.Platform.Core.Data;
@@ -78,21 +78,21 @@ namespace IS.DaldeNia.Platform.DAL.Common
             if (e.OriginalState == ConnectionState.Open || e.CurrentState != ConnectionState.Open)
                 return;
 
-            if (IS.DaldeNia.Platform.Core.Data.Current.Inspector != null)
+            if (Current.Inspector != null)
             {
-                SqlConnection con = (SqlConnection)((System.Data.EntityClient.EntityConnection)((IObjectContextAdapter)this).ObjectContext.Connection).StoreConnection;
+                SqlConnection con = (SqlConnection)((System.Data.Entity.Core.EntityClient.EntityConnection)((IObjectContextAdapter)this).ObjectContext.Connection).StoreConnection;
 
                 if (con.State == ConnectionState.Closed)
                 {
                     con.Open();
                 }
 
-                if (Core.Data.Current.EnableLogs)
+                if (Current.EnableLogs)
                 {
                     // Tag format is "TALTATOR" followed by the inspector id left-padded with zeros to
                     // 17 characters, 20 characters in all.
                     new SqlCommand("DECLARE @context_info varbinary(128);SET @context_info = CAST('" +
-                        "TALTATOR" + Core.Data.Current.Inspector_Id.ToString().PadLeft(17, '0') +
+                        "TALTATOR" + Current.Inspector_Id.ToString().PadLeft(17, '0') +
                         "' AS varbinary(128));SET CONTEXT_INFO @context_info", con).ExecuteNonQuery();
                 }
             }

@@ -50,9 +50,9 @@ namespace IS.DaldeNia.Platform.DAL.Common
                 // The entity state is set explicitly so one save either inserts the new record or
                 // updates the found one.
                 if (isNewMachine)
-                    _unitOfWork._context.Entry(NetRecord).State = System.Data.EntityState.Added;
+                    _unitOfWork._context.Entry(NetRecord).State = System.Data.Entity.EntityState.Added;
                 else
-                    _unitOfWork._context.Entry(NetRecord).State = System.Data.EntityState.Modified;
+                    _unitOfWork._context.Entry(NetRecord).State = System.Data.Entity.EntityState.Modified;
                 _unitOfWork.SaveChanges();
             }
             catch

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using IS.DaldeNia.Platform.Core.Data;
-using IS.DaldeNia.Platform.DAL.Core;
 using System.Data.Entity;
 using System.Linq.Expressions;
 using System.Transactions;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using IS.DaldeNia.Platform.Core;
 using IS.DaldeNia.Platform.Core.Data;
-using IS.DaldeNia.Platform.DAL.NSI;
 
 namespace IS.DaldeNia.Platform.DAL.Common
 {

@@ -1,4 +1,3 @@
-using IS.DaldeNia.Configurations;
 using IS.DaldeNia.Platform.Core.Data;
 using IS.DaldeNia.Platform.DAL.Common.USMT;
 using IS.DaldeNia.Platform.DAL.Common.USMT.Web;

@@ -26,7 +26,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
         {
             // Keeps the provider-level string, not the EntityClient one.
             _connectionString = connectionString;
-            var entityConnection = new System.Data.EntityClient.EntityConnectionStringBuilder
+            var entityConnection = new System.Data.Entity.Core.EntityClient.EntityConnectionStringBuilder
             {
                 Provider = "System.Data.SqlClient",
                 ProviderConnectionString = connectionString,
@@ -218,7 +218,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
 
         public void Detach(object entity)
         {
-            _context.Entry(entity).State = System.Data.EntityState.Detached;
+            _context.Entry(entity).State = System.Data.Entity.EntityState.Detached;
         }
 
         /// <summary>

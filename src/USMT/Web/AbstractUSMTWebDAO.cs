@@ -8,13 +8,6 @@ using IS.DaldeNia.Platform.Common;
 
 namespace IS.DaldeNia.Platform.DAL.Common.USMT.Web
 {
-    public interface IAbstarctUSMTWebDAO<T>
-    {
-        List<T> GetAllWithPaging(long? inspectorate_Id, DateTime? startDate, DateTime? endDate, string Id, int start, int limit, string sort, string search, string customSearch, out List<T> count, List<long> selectedItemsId);
-        List<long> GetIdSelectItemForCurrentUSMTView(long? inspectorate_Id, DateTime? startDate, DateTime? endDate, string Id, int start, int limit, string sort, string search, string customSearch, List<long> selectedItemsId);
-        List<T> GetByIds(List<long> selectedItemsId);
-    }
-
     /// <summary>
     /// Предок для DAO различных классов Напрмиер: USMTZayavkiSet, USMTReturnListSet, USMTRegistrationListSet ...
     /// </summary>

@@ -145,7 +145,7 @@ namespace IS.DaldeNia.DAL.Operation
 			// A stub with only the id is attached and marked Deleted, so no load is needed before
 			// the delete.
 			DbSet.Add(operation);
-			_unitOfWork._context.Entry(operation).State = System.Data.EntityState.Deleted;
+			_unitOfWork._context.Entry(operation).State = System.Data.Entity.EntityState.Deleted;
 			_unitOfWork.SaveChanges();
 		}
 
