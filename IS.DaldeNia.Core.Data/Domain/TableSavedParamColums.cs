@@ -1,0 +1,6 @@
+namespace IS.DaldeNia.Platform.Core.Data.Domain
+{
+    public class TableSavedParamColums : DomainObject
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace IS.DaldeNia.Platform.Core.Data
+{
+    public class USMTCommonCertificateOperation : DomainObject
+    {
+    }
+}
