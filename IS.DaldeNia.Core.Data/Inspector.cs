@@ -1,6 +1,14 @@
 namespace IS.DaldeNia.Platform.Core.Data
 {
+    /// <summary>
+    /// A user of the register: an inspector of an inspectorate.
+    /// </summary>
     public class Inspector : DomainObject
     {
+        public string Login { get; set; }
+
+        public long? Inspectorate_Id { get; set; }
+
+        public Inspectorate Inspectorate { get; set; }
     }
 }

@@ -7,6 +7,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
     using IS.DaldeNia.Platform.Core.Data;
     using System.Data;
     using System.Data.SqlClient;
+    using System.Data.Entity;
 
     /// <summary>
     /// Entity context that maps the EDMX model. Code-first model building is blocked.

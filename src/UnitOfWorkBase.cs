@@ -48,7 +48,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
                     IntegratedSecurity = false,
                     UserID = connectionParams.DbAdminLogin,
                     Password = connectionParams.DbAdminPassword,
-                    ConnectTimeout = DefaultCommandTimeout,
+                    ConnectTimeout = DefaultConnectionTimeout,
                     Enlist = false
                 };
             return connectionStringBuilder.ToString();
@@ -453,12 +453,12 @@ namespace IS.DaldeNia.Platform.DAL.Common
             ExecuteCommand("DBCC SHRINKDATABASE([" + Current.DatabaseName.Replace("]", "]]") + "])");
         }
 
-        public void ExecuteCommand(string query, params object[] parameters)
+        public int ExecuteCommand(string query, params object[] parameters)
         {
-            _context.Database.ExecuteSqlCommand(query, parameters);
+            return _context.Database.ExecuteSqlCommand(query, parameters);
         }
 
-        public string BuildQueryString(string query, object[] parameters)
+        public string BuildQueryString(string query, params object[] parameters)
         {
             for (int i = 0; parameters != null && i < parameters.Length; i++)
             {

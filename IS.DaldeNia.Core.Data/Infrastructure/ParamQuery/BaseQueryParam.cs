@@ -8,9 +8,9 @@ namespace IS.DaldeNia.Platform.Core.Data.Infrastructure.ParamQuery
     /// </summary>
     public class BaseQueryParam
     {
-        public int start { get; set; }
+        public int? start { get; set; }
 
-        public int limit { get; set; }
+        public int? limit { get; set; }
 
         public string sort { get; set; }
 
