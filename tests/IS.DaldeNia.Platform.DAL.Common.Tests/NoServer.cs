@@ -1,15 +1,21 @@
+using System;
+using System.Data.SqlClient;
 using System.Net;
 using System.Net.Sockets;
+using Xunit;
 
 namespace IS.DaldeNia.Platform.DAL.Common.Tests
 {
     /// <summary>
     /// Points Current's connection settings at a free port of this machine where nothing listens,
-    /// so that a job runs up to its connection to SQL Server and fails there.
+    /// so that a job runs up to its connection to SQL Server and fails there. Every test uses the
+    /// same settings, so tests that set them may run side by side.
     /// </summary>
     public static class NoServer
     {
-        public static string Address()
+        public static readonly string Address = FreePort();
+
+        static string FreePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
@@ -20,10 +26,27 @@ namespace IS.DaldeNia.Platform.DAL.Common.Tests
 
         public static void Set()
         {
-            Current.ServerName = Address();
+            Current.ServerName = Address;
             Current.DatabaseName = "Register";
             Current.DbAdminLogin = "admin";
             Current.DbAdminPassword = "secret";
+        }
+
+        /// <summary>
+        /// Runs a job with no server and asserts that what stopped it is the connection to SQL Server.
+        /// </summary>
+        public static void AssertFailsAtConnection(Action job)
+        {
+            Set();
+            var ex = Record.Exception(job);
+            Assert.NotNull(ex);
+            for (var e = ex; e != null; e = e.InnerException)
+            {
+                if (e is SqlException)
+                    return;
+                Assert.False(e is NotSupportedException || e is InvalidCastException || e is NullReferenceException, e.ToString());
+            }
+            Assert.True(false, "not a connection failure: " + ex);
         }
     }
 }

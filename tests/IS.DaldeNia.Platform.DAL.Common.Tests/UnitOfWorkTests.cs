@@ -19,7 +19,6 @@ namespace IS.DaldeNia.Platform.DAL.Common.Tests
         public IQueryable<Inspectorate> Page(BaseQueryParam param) => GetAllQueryWithPagging(param);
     }
 
-    [Collection("Current")]
     public class UnitOfWorkTests
     {
         [Fact]
@@ -47,15 +46,12 @@ namespace IS.DaldeNia.Platform.DAL.Common.Tests
         [Fact]
         public void ConnectionCarriesCurrentSettings()
         {
-            Current.ServerName = "127.0.0.1,1";
-            Current.DatabaseName = "Register";
-            Current.DbAdminLogin = "admin";
-            Current.DbAdminPassword = "secret";
+            NoServer.Set();
             using (var unitOfWork = new UnitOfWorkPlatform())
             {
                 var entityConnection = (EntityConnection)((IObjectContextAdapter)unitOfWork._context).ObjectContext.Connection;
                 var store = new SqlConnectionStringBuilder(entityConnection.StoreConnection.ConnectionString);
-                Assert.Equal("127.0.0.1,1", store.DataSource);
+                Assert.Equal(NoServer.Address, store.DataSource);
                 Assert.Equal("Register", store.InitialCatalog);
                 Assert.Equal("admin", store.UserID);
                 Assert.False(store.IntegratedSecurity);
@@ -64,7 +60,7 @@ namespace IS.DaldeNia.Platform.DAL.Common.Tests
             }
 
             var admin = new SqlConnectionStringBuilder(UnitOfWorkBase.BuildAdminConnectionString());
-            Assert.Equal("127.0.0.1,1", admin.DataSource);
+            Assert.Equal(NoServer.Address, admin.DataSource);
             Assert.Equal("secret", admin.Password);
             Assert.Equal(30, admin.ConnectTimeout);
             Assert.Equal("master", new SqlConnectionStringBuilder(UnitOfWorkBase.BuildMasterConnectionString(
@@ -106,6 +102,46 @@ namespace IS.DaldeNia.Platform.DAL.Common.Tests
                     unitOfWork.BuildQueryString("SELECT {0}, {1}, {2}, {3}, {4}, {5}, @p6 WHERE x = @p7",
                         null, true, false, "O'Neil", 12.5m, new DateTime(2024, 1, 31, 13, 45, 0), 42L));
             }
+        }
+
+        [Fact]
+        public void CurrentWithoutWebSessionKeepsWhatIsSetAndAnswersRights()
+        {
+            Current.RegionCode = 45;
+            Current.InspectorateCode = 0;
+            Current.WorkplaceCode = 0;
+            Current.UserRights = new List<UserRights> { new UserRights { TableName = "[dbo].[KBKSet]", Rights = "UP" } };
+
+            Assert.Equal(45, Current.RegionCode);
+            Assert.True(Current.IsMain);
+            Assert.False(Current.IsMobile);
+            Assert.True(Current.UserHasRights("[dbo].[KBKSet]", "UP"));
+            Assert.False(Current.UserHasRights("[dbo].[KBKSet]", "DL"));
+            Assert.False(Current.UserHasRights("[dbo].[PersonSet]", "UP"));
+        }
+
+        [Fact]
+        public void ColourOptionsFallBackToTheirDefaults()
+        {
+            Assert.Equal(System.Drawing.Color.Red, Options.StealingColor);
+            Options.StealingColor = System.Drawing.Color.Blue;
+            Assert.Equal(System.Drawing.Color.Blue, Options.StealingColor);
+            Options.StealingColor = System.Drawing.Color.Empty;
+            Assert.Equal(System.Drawing.Color.Red, Options.StealingColor);
+            Assert.Equal(System.Drawing.Color.LightGreen, Options.FullPaidColor);
+        }
+
+        [Fact]
+        public void UserRightsAreReadFromTheServer()
+        {
+            NoServer.AssertFailsAtConnection(() => AdministrationDAO.GetUserRights("inspector"));
+        }
+
+        [Fact]
+        public void InspectorateOptionIsReadFromTheServer()
+        {
+            Current.Inspectorate = new Inspectorate { Id = 45000 };
+            NoServer.AssertFailsAtConnection(() => { var bank = Options.Bank; });
         }
     }
 }
