@@ -1,0 +1,10 @@
+namespace IS.DaldeNia.Platform.Core.Data.Consts
+{
+    /// <summary>
+    /// Where the SMEV file service keeps a file.
+    /// </summary>
+    public enum EnumFileModelType
+    {
+        DirectoryStorege
+    }
+}
