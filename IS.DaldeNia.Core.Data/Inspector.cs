@@ -10,5 +10,12 @@ namespace IS.DaldeNia.Platform.Core.Data
         public long? Inspectorate_Id { get; set; }
 
         public Inspectorate Inspectorate { get; set; }
+
+
+
+
+
+
+        public string FullName { get; set; }
     }
 }

@@ -1,3 +1,5 @@
+using System;
+
 namespace IS.DaldeNia.Platform.Core.Data
 {
     /// <summary>
@@ -5,5 +7,96 @@ namespace IS.DaldeNia.Platform.Core.Data
     /// </summary>
     public class UsmtFederalAdministrativeViolationView
     {
+        public DateTime? AbolitionDate { get; set; }
+
+        public string AbolitionReason { get; set; }
+
+        public DateTime? ActivateDate { get; set; }
+
+        public string ArticleViolationsNumberProtocol { get; set; }
+
+        public string ArticleViolationsNumberResolution { get; set; }
+
+        public string AuthorizedName { get; set; }
+
+        public string AuthorizedPosition { get; set; }
+
+        public string CarName { get; set; }
+
+        public string CertificateNumber { get; set; }
+
+        public string CertificateSerie { get; set; }
+
+        public DateTime? ConsiderationDate { get; set; }
+
+        public decimal? FineSum { get; set; }
+
+        public string GrzCode { get; set; }
+
+        public string GrzNumber { get; set; }
+
+        public string GrzSerie { get; set; }
+
+        public long Id { get; set; }
+
+        public string Inn { get; set; }
+
+        public string InspectorName { get; set; }
+
+        public string InspectorateName { get; set; }
+
+        public long? Inspectorate_Id { get; set; }
+
+        public string Kpp { get; set; }
+
+        public string MarkName { get; set; }
+
+        public DateTime? MaxPerfomanceDate { get; set; }
+
+        public string Note { get; set; }
+
+        public string Ogrn { get; set; }
+
+        public DateTime? PerfomanceDate { get; set; }
+
+        public string PersonAddress { get; set; }
+
+        public DateTime? PersonBirthDate { get; set; }
+
+        public string PersonBirthPlace { get; set; }
+
+        public string PersonGroupName { get; set; }
+
+        public long? PersonGroup_Id { get; set; }
+
+        public string PersonName { get; set; }
+
+        public DateTime? ProtocolCreatingDatetime { get; set; }
+
+        public string ProtocolNumber { get; set; }
+
+        public string ProtocolSerie { get; set; }
+
+        public long? ProtocolSolution_Id { get; set; }
+
+        public string Punishment { get; set; }
+
+        public long? PunishmentAbolitionReason_Id { get; set; }
+
+        public string PunishmentType { get; set; }
+
+        public long? PunishmentType_Id { get; set; }
+
+        public DateTime? ResolutionCreatingDatetime { get; set; }
+
+        public string ResolutionNumber { get; set; }
+
+        public string ResolutionSerie { get; set; }
+
+        public long? UpdateTimestamp { get; set; }
+
+        public string WorkNumber { get; set; }
+
+        public string WorkplacePosition { get; set; }
     }
 }

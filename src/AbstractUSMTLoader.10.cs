@@ -390,7 +390,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
                                                 // the comparison throws, the whole package fails
                                                 // through the outer catch, which deletes its
                                                 // session.
-                                                if (recordOldFix.ConfirmStatus != 4 && UsmtObjectsEqual(recordOldFix, CreateCertificateFromView(certificateView, serie, number), "CreatedFromTempCertificate"))
+                                                if (recordOldFix.ConfirmStatus != 4 && UsmtObjectsEqual(recordOldFix, CreateCertificateFromView(certificateView, serie, number), new[] { "CreatedFromTempCertificate" }))
                                                 {
                                                     //отправлять не нужно, перескакиваем на следующую запись
                                                     if (!maxSendedTimestampUdos.HasValue || maxSendedTimestampUdos < certificateView.UpdateTimestamp)

@@ -424,7 +424,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
                                 data.OperationDate = DateHelper.TaltatorBeginDate;
                             }
                             AddParameter(command, "dateSpec", SqlDbType.Date,
-                                         this.CorrectDate(data.OperationDate), ParamNull.NOT_NULL);
+                                         CorrectDate(data.OperationDate), ParamNull.NOT_NULL);
 
 
                             if (data.Code != null && Regex.Match(data.Serie, "[йицгшщзъфыплджэячьбюё]".ToUpper()).Success)

@@ -50,8 +50,8 @@ namespace IS.DaldeNia.Platform.DAL.Common
         /// </summary>
         private class USMTRecordEditType
         {
-            public static int New = 0;
-            public static int Edit = 1;
+            public const int New = 0;
+            public const int Edit = 1;
         }
 
         #endregion

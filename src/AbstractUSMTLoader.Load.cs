@@ -512,7 +512,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
                                                 // was sent.
                                                 if (reportFederalTempCertificateSetOld.ConfirmStatus != 4 &&
                                                     UsmtObjectsEqual(reportFederalTempCertificateSetOld,
-                                                        CreateTempCertificateFromView(certificateFromExpert, serieTemp, numberTemp), "CreatedFromCertificate"))
+                                                        CreateTempCertificateFromView(certificateFromExpert, serieTemp, numberTemp), new[] { "CreatedFromCertificate" }))
                                                 {
                                                     //запись не изменилась и ранее была обработана в МСХ без ошибок
                                                     if (

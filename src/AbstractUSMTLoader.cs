@@ -496,7 +496,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
             AddParameter(sqlCommand, name, SqlDbType.VarChar, value, ParamNull.NULL);
         }
 
-        private static void AddParameter(SqlCommand sqlCommand, string name, string value)
+        private static void AddParameter(SqlCommand sqlCommand, string name, string value = null)
         {
             AddParameter(sqlCommand, name, SqlDbType.VarChar, value, ParamNull.NULL);
         }
