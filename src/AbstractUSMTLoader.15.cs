@@ -15,7 +15,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
 
         private enum UsmtTable
         {
-            Car,
+            Car = 1,
             TempReg,
             Udos,
             UdosTemp,
