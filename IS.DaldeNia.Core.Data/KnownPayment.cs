@@ -1,6 +1,10 @@
 namespace IS.DaldeNia.Platform.Core.Data
 {
-    public class KnownPayment : DomainObject
+    /// <summary>
+    /// A payment document whose budget code (KBK) is known.
+    /// </summary>
+    public class KnownPayment : PaymentDocument
     {
+        public string KBK { get; set; }
     }
 }

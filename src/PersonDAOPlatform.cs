@@ -156,7 +156,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
         {
             // Deletion is refused while any operation or payment document references the person;
             // operations are checked first, so that message wins when both exist.
-            if ( _unitOfWork.DbSet<Operation>().Any(x => x.Person_Id == person.Id) ) 
+            if ( _unitOfWork.DbSet<Core.Data.Operation>().Any(x => x.Person_Id == person.Id) ) 
                 throw new System.ApplicationException("По лицу имеются операции. Удаление запрещено.");
 
             if ( _unitOfWork.DbSet<PaymentDocument>().Any(x => x.Person_Id == person.Id) )

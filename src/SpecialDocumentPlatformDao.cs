@@ -8,11 +8,9 @@ using System.Xml;
 using IS.DaldeNia.DAL.Common;
 using IS.DaldeNia.Platform.Core.Data;
 using IS.DaldeNia.Platform.Core.Data.Consts;
-using IS.DaldeNia.Platform.Core.Data.DTO;
 using IS.DaldeNia.Platform.Core.Data.Enum;
 using IS.DaldeNia.Platform.DAL.Common.DAL.SpecialDocument.Interface;
 using IS.DaldeNia.Platform.Common;
-using IS.DaldeNia.Platform.Core.Data.DTO.Response;
 using Newtonsoft.Json;
 
 namespace IS.DaldeNia.Platform.DAL.Common
@@ -259,7 +257,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
         /// <param name="block">блок спецпродукции</param>
         /// <param name="operation">операция</param>
         /// <returns>список свидетельств</returns>
-        public List<SpecialDocument> Get(SpecialDocumentBlock block, Operation operation)
+        public List<SpecialDocument> Get(SpecialDocumentBlock block, Core.Data.Operation operation)
         {
             if (block == null || operation == null)
             {

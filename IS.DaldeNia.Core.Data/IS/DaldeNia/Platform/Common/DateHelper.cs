@@ -9,7 +9,7 @@ namespace IS.DaldeNia.Platform.Common
         /// </summary>
         public static readonly DateTime TaltatorBeginDate = new DateTime(1900, 1, 1);
 
-        public static DateTime StartOfDay(DateTime date)
+        public static DateTime StartOfDay(this DateTime date)
         {
             return date.Date;
         }
@@ -22,7 +22,7 @@ namespace IS.DaldeNia.Platform.Common
         /// <summary>
         /// The last moment of the day that SQL Server's datetime holds (23:59:59.997).
         /// </summary>
-        public static DateTime EndOfDay(DateTime date)
+        public static DateTime EndOfDay(this DateTime date)
         {
             return date.Date.AddDays(1).AddMilliseconds(-3);
         }

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using IS.DaldeNia.Platform.Core.Data;
-using IS.DaldeNia.Platform.Core.Data.Dictionaries;
 using IS.DaldeNia.Platform.DAL.Common;
 
 namespace IS.DaldeNia.Platform.DAL.Operation

@@ -1,0 +1,30 @@
+using IS.DaldeNia.Platform.Core.Data.Consts;
+
+namespace IS.DaldeNia.Platform.Core.Data
+{
+    /// <summary>
+    /// A group of persons in the list of groups, with its parent group.
+    /// </summary>
+    public class PersonGroup
+    {
+        public PersonGroup(PersonGroupType type, string name)
+        {
+            Type = type;
+            Name = name;
+        }
+
+        public PersonGroup(PersonGroupType type, PersonGroupType parent, string name)
+            : this(type, name)
+        {
+            Parent = parent;
+        }
+
+        public long Id { get; set; }
+
+        public PersonGroupType Type { get; set; }
+
+        public PersonGroupType? Parent { get; set; }
+
+        public string Name { get; set; }
+    }
+}
