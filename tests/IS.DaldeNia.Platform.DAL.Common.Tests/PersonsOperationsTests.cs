@@ -1,0 +1,267 @@
+using System;
+using System.Collections.Generic;
+using System.Data.Entity.Core;
+using System.Data.SqlClient;
+using System.IO;
+using System.Linq;
+using IS.DaldeNia.Core.Data.Consts;
+using IS.DaldeNia.Platform.Core.Data;
+using IS.DaldeNia.Platform.Core.Data.Consts;
+using IS.DaldeNia.Platform.Core.Data.Enum;
+using Xunit;
+
+namespace IS.DaldeNia.Platform.DAL.Common.Tests
+{
+    /// <summary>
+    /// Persons, payments, tariffs and special documents (forms), run as a calling program runs them.
+    /// </summary>
+    [Collection("Current")]
+    public class PersonsOperationsTests
+    {
+        private static void AssertFailsAtConnection(Exception ex)
+        {
+            for (var e = ex; e != null; e = e.InnerException)
+            {
+                if (e is EntityException || e is SqlException)
+                    return;
+                Assert.False(e is NotSupportedException || e is InvalidCastException || e is NullReferenceException, e.ToString());
+            }
+            Assert.True(false, "no connection failure in: " + ex);
+        }
+
+        [Fact]
+        public void SavingPersonWithNumberRunsToTheConnection()
+        {
+            NoServer.Set();
+            Current.WorkplaceCode = 2;
+            using (var unitOfWork = new UnitOfWorkPlatform())
+            {
+                var dao = new PersonDAOPlatform(unitOfWork);
+                var person = dao.Add(new Person { FactualAdres = "ул. Ленина, 1" });
+
+                // The number is read inside the transaction from the persons of this workplace.
+                AssertFailsAtConnection(Record.Exception(() => dao.SaveWithNumber(person)));
+                Assert.Null(person.LastDateEdit);
+            }
+        }
+
+        [Fact]
+        public void PersonGroupsAreAnyAndItsPhysicalAndLegalChildren()
+        {
+            using (var unitOfWork = new UnitOfWorkPlatform("nowhere", "db", "sa", "pw"))
+            {
+                var groups = new PersonDAOPlatform(unitOfWork).GetPersonGroupList();
+
+                Assert.Equal(new long[] { 0, 1, 2 }, groups.Select(x => x.Id));
+                Assert.Equal(PersonGroupType.Any, groups[0].Type);
+                Assert.All(groups.Skip(1), g => Assert.Equal(PersonGroupType.Any, g.Parent));
+            }
+        }
+
+        [Fact]
+        public void BindingPaymentsToChargeRunsToTheConnection()
+        {
+            NoServer.Set();
+            using (var unitOfWork = new UnitOfWorkPlatform())
+            {
+                var charge = new PaidAction { Id = 5, Price = 500m, PaidActionType = new PaidActionType { Code = "01", KBK = "18811690050056000140" } };
+                string errorMessage = null;
+
+                // The fee types, document types and budget codes are read first, then the person's open documents.
+                AssertFailsAtConnection(Record.Exception(() =>
+                    new PaymentDAO(unitOfWork).AutoAddPaidAction(new List<PaidAction> { charge }, 77000001000000001L, null, out errorMessage)));
+                Assert.Empty(charge.Payment);
+            }
+        }
+
+        private static PaidActionType Tariff(long id, long? actionType, bool active, string kbk = null, long? group = null)
+        {
+            return new PaidActionType { Id = id, ActionType_Id = actionType, IsActive = active, KBK = kbk, PaymentGroup_Id = group };
+        }
+
+        [Fact]
+        public void TariffIsChosenFromTheLoadedList()
+        {
+            using (var unitOfWork = new UnitOfWorkPlatform("nowhere", "db", "sa", "pw"))
+            {
+                var saved = PaidActionTypeDAO._list;
+                PaidActionTypeDAO._list = new List<PaidActionType>
+                {
+                    Tariff(1, PlatformActionTypeConsts.IssueOrContinueActOfCheckup, true),
+                    Tariff(2, PlatformActionTypeConsts.IssueOrContinueActOfCheckup, false),
+                    Tariff(3, PlatformActionTypeConsts.IssuePsm, true, null, 3),
+                    Tariff(4, PlatformActionTypeConsts.ChangePsmRegistration, true, null, 3),
+                    Tariff(5, PlatformActionTypeConsts.IssueSvr, true, null, 1),
+                    Tariff(6, PlatformActionTypeConsts.Resolution, true, "18811690050056000140", 1),
+                    Tariff(7, PlatformActionTypeConsts.Resolution, false, "18811690050056000140", 1),
+                    Tariff(8, PlatformActionTypeConsts.PracticalExam, true),
+                    Tariff(9, PlatformActionTypeConsts.TheoryExamOnPDD, true),
+                };
+                try
+                {
+                    var dao = new PaidActionTypeDAO(unitOfWork);
+
+                    // By operation type: only active tariffs of the matching action type.
+                    Assert.Equal(new long[] { 1 }, dao.GetByOperationTypeId(PlatformOperationTypeConsts.CheckupOperation).Select(x => x.Id));
+                    Assert.Equal(new long[] { 1 }, dao.GetByOperationTypeId(PlatformOperationTypeConsts.CheckupDuplicateOperation).Select(x => x.Id));
+                    // Operation type 25 (written as a number) takes both PSM action types.
+                    Assert.Equal(new long[] { 3, 4 }, dao.GetByOperationTypeId(25L).Select(x => x.Id));
+                    Assert.Equal(new long[] { 8, 9 }, dao.GetByOperationTypeId(PlatformOperationTypeConsts.ExamComplex).Select(x => x.Id));
+                    Assert.Empty(dao.GetByOperationTypeId(-1));
+
+                    // Car registration: registration action types of payment group 3 only.
+                    Assert.Equal(new long[] { 4 }, dao.GetForCarRegistration().Select(x => x.Id));
+                    Assert.Equal(new long[] { 6 }, dao.GetForPenalty().Select(x => x.Id));
+
+                    // Administrative violation tariffs by budget code: null, not empty, when none match.
+                    Assert.Equal(new long[] { 6 }, dao.GetForAdministrativeViolation(PlatformActionTypeConsts.Resolution, "18811690050056000140").Select(x => x.Id));
+                    Assert.Equal(new long[] { 6, 7 }, dao.GetForAdministrativeViolationWithoutActiveCheck(PlatformActionTypeConsts.Resolution, "18811690050056000140").Select(x => x.Id));
+                    Assert.Null(dao.GetForAdministrativeViolation(PlatformActionTypeConsts.Resolution, "00000000000000000000"));
+                    Assert.Null(dao.GetForAdministrativeViolation(PlatformActionTypeConsts.Resolution, null));
+                    Assert.Empty(dao.Get2(2));
+                }
+                finally
+                {
+                    PaidActionTypeDAO._list = saved;
+                }
+            }
+        }
+
+        [Fact]
+        public void CheckupCategoryComesFromTheFirstCheckupCharge()
+        {
+            using (var unitOfWork = new UnitOfWorkPlatform("nowhere", "db", "sa", "pw"))
+            {
+                var dao = new PaidActionTypeDAO(unitOfWork);
+                var charges = new List<PaidAction>
+                {
+                    new PaidAction { PaidActionType = Tariff(1, PlatformActionTypeConsts.IssuePsm, true) },
+                    // A charge whose type is not loaded is told by its fee type id.
+                    new PaidAction { PaidActionType_Id = PlatformPaidActionTypeConsts.CheckupTrailer },
+                    new PaidAction { PaidActionType = Tariff(2, PlatformActionTypeConsts.CheckupB, true) },
+                };
+
+                Assert.Equal("ПРИЦЕП", dao.GetCategoryByPaidActionType(charges));
+                Assert.Equal("B", dao.GetCategoryByPaidActionType(charges.Skip(2).ToList()));
+                Assert.Equal("", dao.GetCategoryByPaidActionType(charges.Take(1).ToList()));
+            }
+        }
+
+        private static SpecialDocument LoadedForm(params SpecialDocumentState[] states)
+        {
+            var form = new SpecialDocument { Id = 10, Number = 150, SpecialDocumentBlock = new SpecialDocumentBlock { Id = 3, Serie = "AB" } };
+            foreach (var s in states)
+                form.SpecialDocumentState.Add(s);
+            return form;
+        }
+
+        private static SpecialDocumentState State(long id, SpecialDocumentStateTypeEnum type, int level, DateTime date)
+        {
+            return new SpecialDocumentState
+            {
+                Id = id,
+                ChangeDate = date,
+                SpecialDocumentStateType_Id = (long)type,
+                SpecialDocumentStateType = new SpecialDocumentStateType { Id = (long)type, Level = level }
+            };
+        }
+
+        [Fact]
+        public void IssuingAndSpoilingFormRunToTheConnectionAfterTheDateRule()
+        {
+            NoServer.Set();
+            var found = new DateTime(2024, 3, 1, 10, 0, 0);
+            using (var unitOfWork = new UnitOfWorkPlatform())
+            {
+                var dao = new SpecialDocumentPlatformDAO(unitOfWork);
+                var inspector = new Inspector { Id = 4, Login = "ivanov" };
+                var form = LoadedForm(State(1, SpecialDocumentStateTypeEnum.Receipt, 1, found.AddDays(-1)),
+                                      State(2, SpecialDocumentStateTypeEnum.FoundASpecialDocument, 2, found));
+
+                // The issue must come after the current state.
+                var early = Assert.Throws<ApplicationException>(() => dao.Issue(form, inspector, found));
+                Assert.Contains("01.03.2024 10:00:00", early.Message);
+                Assert.Equal(2, form.SpecialDocumentState.Count);
+
+                // A later issue reads the Issued state type; the read is wrapped with its message.
+                var issue = Record.Exception(() => dao.Issue(form, inspector, found.AddHours(1)));
+                Assert.IsType<ApplicationException>(issue);
+                Assert.Contains("underlying provider failed on Open", issue.Message);
+
+                // Spoiling reloads the form with its states first.
+                AssertFailsAtConnection(Record.Exception(() => dao.Spoil(form, inspector, found.AddHours(1))));
+            }
+        }
+
+        [Fact]
+        public void StateHistoryGetsOnlyChangedStatesAndUndoesTheLastOne()
+        {
+            var found = new DateTime(2024, 3, 1, 10, 0, 0);
+            var inspector = new Inspector { Id = 4 };
+            var issued = new SpecialDocumentStateType { Id = (long)SpecialDocumentStateTypeEnum.Issued, Level = 3 };
+            using (var unitOfWork = new UnitOfWorkPlatform("nowhere", "db", "sa", "pw"))
+            {
+                var dao = new SpecialDocumentPlatformDAO(unitOfWork);
+                var form = LoadedForm(State(1, SpecialDocumentStateTypeEnum.Receipt, 1, found.AddDays(-1)),
+                                      State(2, SpecialDocumentStateTypeEnum.FoundASpecialDocument, 2, found));
+
+                // The same state as the current one is not written again.
+                dao.AddSpecialDocumentState(form, (long)SpecialDocumentStateTypeEnum.FoundASpecialDocument, found.AddHours(1), inspector, issued);
+                Assert.Equal(2, form.SpecialDocumentState.Count);
+
+                dao.AddSpecialDocumentState(form, (long)SpecialDocumentStateTypeEnum.Issued, found.AddHours(1), inspector, issued);
+                Assert.Equal(3, form.SpecialDocumentState.Count);
+                Assert.Same(form.CurrentState, form.CurrentStateByGave);
+                Assert.Same(inspector, form.CurrentState.Inspector);
+
+                // A form made here (Id 0) loses its current state in the context only.
+                var newForm = dao.Add(new SpecialDocument { Number = 151, SpecialDocumentBlock = form.SpecialDocumentBlock });
+                dao.AddSpecialDocumentState(newForm, (long)SpecialDocumentStateTypeEnum.FoundASpecialDocument, found);
+                unitOfWork._context.ChangeTracker.DetectChanges();
+                dao.UndoIssueBeforeState(newForm);
+                Assert.Null(newForm.CurrentState);
+            }
+        }
+
+        [Fact]
+        public void FormNumberLimitIsReadFromAppConfig()
+        {
+            // The code reads <LocalApplicationData>\Гостехнадзор Эксперт\appConfig.xml.
+            var file = AdministrationDAO.GetAppDataFolder() + @"\appConfig.xml";
+            var saved = File.Exists(file) ? File.ReadAllText(file) : null;
+            using (var unitOfWork = new UnitOfWorkPlatform("nowhere", "db", "sa", "pw"))
+            {
+                var dao = new SpecialDocumentPlatformDAO(unitOfWork);
+                var block = new SpecialDocumentBlock
+                {
+                    Serie = "AB",
+                    Subtype = new Subtype { SpecialDocumentType_Id = PlatformSpecialDocumentTypeConsts.Psm }
+                };
+                Func<int, bool> inLimit = number => dao.CheckInLimit(new SpecialDocument { Number = number, SpecialDocumentBlock = block });
+                try
+                {
+                    File.WriteAllText(file, "<?xml version=\"1.0\" encoding=\"utf-8\"?><Settings><PsmLimit>AB 100-AB 200</PsmLimit><SvrLimit>CD 1-CD 9</SvrLimit></Settings>");
+                    Assert.True(inLimit(100));
+                    Assert.True(inLimit(150));
+                    Assert.True(inLimit(200));
+                    Assert.False(inLimit(201));
+                    // Series and number are compared as text: AB99 sorts after AB200.
+                    Assert.False(inLimit(99));
+
+                    // Without a limit for the form type every number passes.
+                    File.WriteAllText(file, "<Settings><SvrLimit>CD 1-CD 9</SvrLimit></Settings>");
+                    Assert.True(inLimit(99));
+                    File.Delete(file);
+                    Assert.True(inLimit(201));
+                }
+                finally
+                {
+                    if (saved != null)
+                        File.WriteAllText(file, saved);
+                    else if (File.Exists(file))
+                        File.Delete(file);
+                }
+            }
+        }
+    }
+}
