@@ -7,6 +7,8 @@ namespace IS.DaldeNia.Platform.Core.Data
     {
         public string Login { get; set; }
 
+        public bool? IsAllowAlwaysCreateOperation { get; set; }
+
         public long? Inspectorate_Id { get; set; }
 
         public Inspectorate Inspectorate { get; set; }

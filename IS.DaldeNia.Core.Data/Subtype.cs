@@ -5,6 +5,13 @@ namespace IS.DaldeNia.Platform.Core.Data
     /// </summary>
     public class Subtype : DomainObject
     {
+        /// <summary>
+        /// Ids of the resolution subtypes.
+        /// </summary>
+        public const long Resolution = 1;
+
+        public const long ResolutionOnOffence = 2;
+
         public long? SpecialDocumentType_Id { get; set; }
 
         public SpecialDocumentType SpecialDocumentType { get; set; }
