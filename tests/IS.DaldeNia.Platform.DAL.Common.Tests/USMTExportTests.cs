@@ -49,7 +49,7 @@ namespace IS.DaldeNia.Platform.DAL.Common.Tests
         {
             var loader = new TestLoader
             {
-                usmtServerName = NoServer.Address(),
+                usmtServerName = NoServer.Address,
                 usmtDatabaseName = "USMT",
                 usmtDbAdminLogin = "admin",
                 usmtDbAdminPassword = "secret"

@@ -34,10 +34,15 @@ namespace IS.DaldeNia.Platform.DAL.Common.Tests
 
                 Assert.Empty(errors);
                 var sets = workspace.GetEntityContainer("MainContextPlatform", DataSpace.CSpace).EntitySets;
-                var dbSets = typeof(MainContextPlatform).GetProperties().Where(p => p.PropertyType.IsGenericType).Select(p => p.Name).ToList();
-                Assert.Equal(dbSets.OrderBy(x => x), sets.Select(s => s.Name).OrderBy(x => x));
                 // Every entity set of the model has its mapping view generated.
                 Assert.All(sets, set => Assert.Contains(views.Keys, key => key.Name == set.Name));
+                // Every DbSet of the context reads its own table.
+                foreach (var dbSet in typeof(MainContextPlatform).GetProperties().Where(p => p.PropertyType.IsGenericType))
+                {
+                    var type = dbSet.PropertyType.GetGenericArguments()[0];
+                    var table = type.Name.EndsWith("Set") ? type.Name : type.Name + "Set";
+                    Assert.Contains("[dbo].[" + table + "]", unitOfWork._context.Set(type).ToString());
+                }
                 // The CLR classes of the IS.DaldeNia.Core.Data assembly are joined to the model.
                 Assert.Equal("InspectorateSet", objectContext.CreateObjectSet<Inspectorate>().EntitySet.Name);
             }
