@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace IS.DaldeNia.Platform.Core.Data
 {
     /// <summary>
@@ -7,8 +9,29 @@ namespace IS.DaldeNia.Platform.Core.Data
     {
         public string Login { get; set; }
 
+        /// <summary>
+        /// The password as Encoder.DESEncrypt gives it.
+        /// </summary>
+        public string Password { get; set; }
+
+        public string Surname { get; set; }
+
+        public string Firstname { get; set; }
+
+        public string Middlename { get; set; }
+
+        public bool IsAdministrator { get; set; }
+
+        public string License { get; set; }
+
         public long? Inspectorate_Id { get; set; }
 
         public Inspectorate Inspectorate { get; set; }
+
+        public long? OKPDTR_Id { get; set; }
+
+        public OKPDTR OKPDTR { get; set; }
+
+        public ICollection<InspectorRole> InspectorRole { get; set; }
     }
 }

@@ -176,5 +176,6 @@ namespace IS.DaldeNia.Platform.DAL.Common
         public System.Data.Entity.DbSet<Core.Data.Domain.TableSavedParamColums> TableSavedParamColumsSet { get; set; }
         public System.Data.Entity.DbSet<DelegatedRights> DelegatedRightsSet { get; set; }
         public System.Data.Entity.DbSet<OKPDTR> OKPDTRSet { get; set; }
+        public System.Data.Entity.DbSet<NetMachine> NetMachineSet { get; set; }
     } // public class MainContextPlatform 
 }

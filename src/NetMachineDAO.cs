@@ -43,7 +43,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
             {
                 NetRecord.CheckDate = DateTime.Now;              
                 // An inspector_id of 0 means "not given" and falls back to the current user.
-                NetRecord.Inspector_Id = inspector_id == 0 ? this.Current.Inspector_Id : inspector_id;
+                NetRecord.Inspector_Id = inspector_id == 0 ? Current.Inspector_Id : inspector_id;
                 // A fresh session id on every check, so a value read earlier through GetSessionId
                 // no longer matches after this call.
                 NetRecord.SessionId = Guid.NewGuid();
