@@ -85,6 +85,12 @@ namespace IS.DaldeNia.Platform.DAL.Common.Tests
         public TResult Execute<TResult>(Expression expression) => _set.Provider.Execute<TResult>(expression);
     }
 
+    public class DelegationsDAO : DelegatedRightsDAO
+    {
+        public DelegationsDAO(UnitOfWorkBase unitOfWork) : base(unitOfWork) { }
+        public IQueryable<DelegatedRights> View => DbSetView;
+    }
+
     public class SignInDAO : InspectorDAO
     {
         public QuerySpy<Inspector> Spy;
@@ -150,12 +156,13 @@ namespace IS.DaldeNia.Platform.DAL.Common.Tests
                 AssertFailsAtConnection(() => new InspectorRoleDAO(unitOfWork).GetRoleWithDelegated(5));
                 AssertFailsAtConnection(() => new DelegatedRightsDAO(unitOfWork).GetDelegatedInspectorIdsForInspector(5));
 
-                // The roles a caller lists: the owners' rights come through the owner's own key.
-                string sql = new RoleDAO(unitOfWork).GetAllQueryable()
-                    .Where(r => r.InspectorRole.Any(ir => ir.Inspector.Login == "ivanov")).ToString();
-                Assert.Contains("FROM  [dbo].[InspectorRoleSet] AS [Extent2]", sql);
-                Assert.Contains("INNER JOIN [dbo].[InspectorSet] AS [Extent3] ON [Extent2].[Inspector_Id] = [Extent3].[Id]", sql);
-                Assert.Contains("[Extent1].[Id] = [Extent2].[Role_Id]", sql);
+                // The delegations in force are read with their owner and recipients.
+                string sql = new DelegationsDAO(unitOfWork).View.ToString();
+                Assert.Contains("FROM    [dbo].[DelegatedRightsSet] AS [Extent1]", sql);
+                Assert.Contains("INNER JOIN [dbo].[InspectorSet] AS [Extent2] ON [Extent1].[Inspector_Id] = [Extent2].[Id]", sql);
+                Assert.Contains("LEFT OUTER JOIN [dbo].[InspectorSet] AS [Extent3] ON [Extent1].[InspectorOwner_Id] = [Extent3].[Id]", sql);
+                Assert.Contains("FROM  [dbo].[DelegatedRightsInspector] AS [Extent4]", sql);
+                Assert.Contains("ON [Extent4].[InspectorRecipient_Id] = [Extent5].[Id] ) AS [Join3] ON [Extent1].[Id] = [Join3].[DelegatedRights_Id]", sql);
             }
         }
 
