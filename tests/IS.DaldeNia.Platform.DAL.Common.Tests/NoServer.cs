@@ -9,7 +9,8 @@ namespace IS.DaldeNia.Platform.DAL.Common.Tests
     /// <summary>
     /// Points Current's connection settings at a free port of this machine where nothing listens,
     /// so that a job runs up to its connection to SQL Server and fails there. Every test uses the
-    /// same settings, so tests that set them may run side by side.
+    /// same address: after its first failed connection the pool refuses later attempts at once
+    /// instead of waiting out the connect timeout for each.
     /// </summary>
     public static class NoServer
     {
