@@ -92,7 +92,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
                                                        ItemsChoiceType1.GRZ_NUMBER,
                                                        ItemsChoiceType1.GRZ_SERIES
                                                    },
-                        Items = new object[] { list[0], list[1], list[2] }
+                        Items = new object[] { list[2], list[1], list[0] }
                     }
                 }
             };
@@ -125,10 +125,10 @@ namespace IS.DaldeNia.Platform.DAL.Common
                     {
                         ItemsElementName = new[]
                                                    {
-                                                       ItemsChoiceType1.VEHICLE_MODEL,
                                                        ItemsChoiceType1.VEHICLE_PRODUCTION_YEAR,
+                                                       ItemsChoiceType1.FactoryNumber_VEHICLE_VIN,
                                                        ItemsChoiceType1.FactoryNumber_VEHICLE_ENGINE_NUMBER,
-                                                       ItemsChoiceType1.FactoryNumber_VEHICLE_VIN
+                                                       ItemsChoiceType1.VEHICLE_MODEL
                                                    },
                         Items = new object[] { productionYear, list[0], list[1], list[2] }
                     }
@@ -270,7 +270,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
                                                        ItemsChoiceType.UTMPASSPORT_NUMBER,
                                                        ItemsChoiceType.UTMPASSPORT_SERIES
                                                    },
-                        Items = new object[] { list[0], birthday, list[1], list[2] }
+                        Items = new object[] { list[0], birthday, list[2], list[1] }
                     }
                 }
             };
@@ -1302,7 +1302,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
                         // the argument list. A placeholder whose label was left out still consumes
                         // its argument, which is then simply not shown.
                         text += string.Format(
-                            "Регистрационная информация:" + Environment.NewLine + Environment.NewLine + "\tСостоит на учёте: {0}{1}{2}" + Environment.NewLine + "\tДата последнего регистрационного действия: {3}{4}{5}{6}{7}{8}" + (response.RegistrationInformation.CERTIFICATE_STOLEN_SPECIAL_PRODUCTS_DATESpecified ? Environment.NewLine + "\t\tДата хищения: {9}" : "") + "{10}{11}" + (response.RegistrationInformation.CERTIFICATE_STOLEN_SPECIAL_PRODUCTS_DATESpecified ? Environment.NewLine + "\t\tДата хищения: {12}" : "") + "{13}" + Environment.NewLine + Environment.NewLine,
+                            "Регистрационная информация:" + Environment.NewLine + Environment.NewLine + "\tСостоит на учёте: {0}{1}{2}" + Environment.NewLine + "\tДата последнего регистрационного действия: {3}{4}{5}{6}{7}{8}" + (response.RegistrationInformation.CERTIFICATE_STOLEN_SPECIAL_PRODUCTS_DATESpecified ? Environment.NewLine + "\t\tДата хищения: {9}" : "") + "{10}{11}" + (response.RegistrationInformation.CERTIFICATE_STOLEN_DOCUMENTS_DATESpecified ? Environment.NewLine + "\t\tДата хищения: {12}" : "") + "{13}" + Environment.NewLine + Environment.NewLine,
                             response.RegistrationInformation.REGISTRATION_STATUS ? "Да" : "Нет",
                             (response.RegistrationInformation.REGISTRATION_REGION_CODE != 0) ? (Environment.NewLine + "\tКод субъекта РФ, в котором было произведено последнее регистрационное действие: " + response.RegistrationInformation.REGISTRATION_REGION_CODE) : "",
                             (response.RegistrationInformation.REGISTRATION_ACTION != null) ? (Environment.NewLine + "\tПоследнее регистрационное действие: " + response.RegistrationInformation.REGISTRATION_ACTION) : "",
@@ -1382,7 +1382,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
                             response.OwnerInformation.OWNER_TYPE,
                             (response.OwnerInformation.PHYSICAL_PERSON_LAST_NAME != null) ? "Фамилия: " + response.OwnerInformation.PHYSICAL_PERSON_LAST_NAME + Environment.NewLine + "\t" : "",
                             (response.OwnerInformation.PHYSICAL_PERSON_FIRST_NAME != null) ? "Имя: " + response.OwnerInformation.PHYSICAL_PERSON_FIRST_NAME + Environment.NewLine + "\t" : "",
-                            (response.OwnerInformation.PHYSICAL_PERSON_LAST_NAME != null) ? "Отчество: " + response.OwnerInformation.PHYSICAL_PERSON_MIDDLE_NAME + Environment.NewLine + "\t" : "",
+                            (response.OwnerInformation.PHYSICAL_PERSON_MIDDLE_NAME != null) ? "Отчество: " + response.OwnerInformation.PHYSICAL_PERSON_MIDDLE_NAME + Environment.NewLine + "\t" : "",
                             response.OwnerInformation.PHYSICAL_PERSON_BIRTHDAYSpecified ? "Дата рождения: " + String.Format("{0:dd.MM.yyyy}", response.OwnerInformation.PHYSICAL_PERSON_BIRTHDAY) + Environment.NewLine + "\t" : "",
                             (response.OwnerInformation.PHYSICAL_PERSON_DOCUMENT_TYPE != null) ? "Документ, удостоверяющий личность владельца физического лица: " + response.OwnerInformation.PHYSICAL_PERSON_DOCUMENT_TYPE + Environment.NewLine + "\t\t" : "",
                             (response.OwnerInformation.PHYSICAL_PERSON_DOCUMENT_SERIES != null) ? "Серия: " + response.OwnerInformation.PHYSICAL_PERSON_DOCUMENT_SERIES + Environment.NewLine + "\t\t" : "",
@@ -1398,7 +1398,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
                             response.OwnerInformation.OWNER_TYPE,
                             (response.OwnerInformation.PHYSICAL_PERSON_LAST_NAME != null) ? "Фамилия: " + response.OwnerInformation.PHYSICAL_PERSON_LAST_NAME + Environment.NewLine + "\t" : "",
                             (response.OwnerInformation.PHYSICAL_PERSON_FIRST_NAME != null) ? "Имя: " + response.OwnerInformation.PHYSICAL_PERSON_FIRST_NAME + Environment.NewLine + "\t" : "",
-                            (response.OwnerInformation.PHYSICAL_PERSON_LAST_NAME != null) ? "Отчество: " + response.OwnerInformation.PHYSICAL_PERSON_MIDDLE_NAME + Environment.NewLine + "\t" : "",
+                            (response.OwnerInformation.PHYSICAL_PERSON_MIDDLE_NAME != null) ? "Отчество: " + response.OwnerInformation.PHYSICAL_PERSON_MIDDLE_NAME + Environment.NewLine + "\t" : "",
                             (response.OwnerInformation.LEGAL_ENTITY_FULL_NAME != null) ? "Полное наименование юридического лица владельца юридического лица: " + response.OwnerInformation.LEGAL_ENTITY_FULL_NAME + Environment.NewLine + "\t" : "");
                     }
                 }
@@ -1540,7 +1540,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
                     // {3} is tested against DateTime.MinValue, so both must agree for the date to
                     // show.
                     text += string.Format(
-                        "Сведения о допуске к управлению:" + Environment.NewLine + "{0}{1}{2}" + Environment.NewLine + "\t\t" + (response.CertificateInformation.CERTIFICATE_VALIDITYSpecified ? "Удостоверение действительно до: {3}" + Environment.NewLine + "\t\t" : "") + "{4}{5}{6}" + Environment.NewLine + "\t" + (response.CertificateInformation.IS_OLD_CATEGORY_A || response.CertificateInformation.IS_CATEGORY_A1 || response.CertificateInformation.IS_CATEGORY_A2 || response.CertificateInformation.IS_CATEGORY_A3 || response.CertificateInformation.IS_CATEGORY_A4 || response.CertificateInformation.IS_CATEGORY_B || response.CertificateInformation.IS_CATEGORY_C || response.CertificateInformation.IS_CATEGORY_D || response.CertificateInformation.IS_CATEGORY_E || response.CertificateInformation.IS_CATEGORY_F ? "Категории самоходных машин, на управление которыми выдано удостоверение:" + Environment.NewLine + "\t" : "") + "{7}{8}{9}{10}{11}{12}{13}{14}{15}{16}{17}Лишен права управления: {18}" + Environment.NewLine + "\t" + (response.CertificateInformation.DISQUALIFICATION_DATESpecified ? "Дата лишения права управления: {19}" + Environment.NewLine + "\t" : "") + (response.CertificateInformation.DISQUALIFICATION_DATESpecified ? "Срок лишения права управления: {20}" + Environment.NewLine + "\t" : "") + "Удостоверение изъято: {21}" + Environment.NewLine + "\t" + (response.CertificateInformation.CONFISCATION_DATESpecified ? "Дата: {22}" + Environment.NewLine + "\t" : "") + "{23}",
+                        "Сведения о допуске к управлению:" + Environment.NewLine + "{0}{1}{2}" + Environment.NewLine + "\t\t" + (response.CertificateInformation.CERTIFICATE_VALIDITYSpecified ? "Удостоверение действительно до: {3}" + Environment.NewLine + "\t\t" : "") + "{4}{5}{6}" + Environment.NewLine + "\t" + (response.CertificateInformation.IS_OLD_CATEGORY_A || response.CertificateInformation.IS_CATEGORY_A1 || response.CertificateInformation.IS_CATEGORY_A2 || response.CertificateInformation.IS_CATEGORY_A3 || response.CertificateInformation.IS_CATEGORY_A4 || response.CertificateInformation.IS_CATEGORY_B || response.CertificateInformation.IS_CATEGORY_C || response.CertificateInformation.IS_CATEGORY_D || response.CertificateInformation.IS_CATEGORY_E || response.CertificateInformation.IS_CATEGORY_F ? "Категории самоходных машин, на управление которыми выдано удостоверение:" + Environment.NewLine + "\t" : "") + "{7}{8}{9}{10}{11}{12}{13}{14}{15}{16}{17}Лишен права управления: {18}" + Environment.NewLine + "\t" + (response.CertificateInformation.DISQUALIFICATION_DATESpecified ? "Дата лишения права управления: {19}" + Environment.NewLine + "\t" : "") + (response.CertificateInformation.DISQUALIFICATION_PERIODSpecified ? "Срок лишения права управления: {20}" + Environment.NewLine + "\t" : "") + "Удостоверение изъято: {21}" + Environment.NewLine + "\t" + (response.CertificateInformation.CONFISCATION_DATESpecified ? "Дата: {22}" + Environment.NewLine + "\t" : "") + "{23}",
                         (response.CertificateInformation.CERTIFICATE_SERIES != null) ? Environment.NewLine + "\tУдостоверение:" + Environment.NewLine + "\t\tСерия: " + response.CertificateInformation.CERTIFICATE_SERIES : "",
                         (response.CertificateInformation.CERTIFICATE_NUMBER != null) ? Environment.NewLine + "\t\tНомер: " + response.CertificateInformation.CERTIFICATE_NUMBER : "",
                         (response.CertificateInformation.CERTIFICATE_DATE != DateTime.MinValue) ? string.Format(Environment.NewLine + "\t\tДата выдачи: {0:dd.MM.yyyy}", response.CertificateInformation.CERTIFICATE_DATE) : "",
@@ -1597,11 +1597,9 @@ namespace IS.DaldeNia.Platform.DAL.Common
                     {
                         if (violationInformation != null)
                         {
-                            // The first argument's expression is evaluated left to right: the date
-                            // fragment is joined to VIOLATER_NAME before the null check applies.
                             text += string.Format(
-                                "Сведения об административной ответственности:" + Environment.NewLine + "{0}{1}" + Environment.NewLine + "\t{2}{3}{4}{6}" + Environment.NewLine + Environment.NewLine,
-                                (violationInformation.ORDER_DATESpecified ? "\tДата постановления: {5}" + Environment.NewLine + "\t" : "") + violationInformation.VIOLATER_NAME != null ? Environment.NewLine + "\tНаименование юридического лица/ФИО: " + violationInformation.VIOLATER_NAME : "",
+                                "Сведения об административной ответственности:" + Environment.NewLine + (violationInformation.ORDER_DATESpecified ? "\tДата постановления: {5}" + Environment.NewLine + "\t" : "") + "{0}{1}" + Environment.NewLine + "\t{2}{3}{4}{6}" + Environment.NewLine + Environment.NewLine,
+                                (violationInformation.VIOLATER_NAME != null) ? Environment.NewLine + "\tНаименование юридического лица/ФИО: " + violationInformation.VIOLATER_NAME : "",
                                 (violationInformation.ARTICLE != null) ? Environment.NewLine + "\tСтатья: " + violationInformation.ARTICLE : "",
                                 (violationInformation.ORDER_JUDGMENT_KIND != null) ? "Вид решения по постановлению: " + violationInformation.ORDER_JUDGMENT_KIND + Environment.NewLine + "\t" : "",
                                 (violationInformation.ORDER_SERIES != null) ? "\tСерия постановления: " + violationInformation.ORDER_SERIES + Environment.NewLine + "\t" : "",
