@@ -2,5 +2,6 @@ namespace IS.DaldeNia.Platform.Core.Data
 {
     public class EventTypeMessage : DomainObject
     {
+        public string Type { get; set; }
     }
 }

@@ -22,6 +22,8 @@ namespace IS.DaldeNia.Platform.Core.Data
 
         public string Middlename { get; set; }
 
+        public string Post { get; set; }
+
         public bool IsAdministrator { get; set; }
 
         public string License { get; set; }

@@ -2,13 +2,15 @@ using System;
 
 namespace IS.DaldeNia.Platform.Core.Data
 {
+    using System;
+
     public class USMTDeletedRecords : DomainObject
     {
         public long? NumDocRegional { get; set; }
 
         public string NumDocAdditional { get; set; }
 
-        public int NumRegion { get; set; }
+        public int? NumRegion { get; set; }
 
         public DateTime? DeletionDate { get; set; }
 
