@@ -4,8 +4,6 @@ using System.Data.Entity;
 using System.Linq;
 using System.Transactions;
 using IS.DaldeNia.DAL.Common;
-using IS.DaldeNia.DAL.Operation;
-using IS.DaldeNia.Platform.Common;
 using IS.DaldeNia.Platform.Common.Delegates;
 using IS.DaldeNia.Platform.Core.Data;
 using IS.DaldeNia.Platform.Core.Data.Interface;

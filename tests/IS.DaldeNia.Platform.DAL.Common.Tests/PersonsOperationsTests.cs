@@ -8,12 +8,14 @@ using IS.DaldeNia.Core.Data.Consts;
 using IS.DaldeNia.Platform.Core.Data;
 using IS.DaldeNia.Platform.Core.Data.Consts;
 using IS.DaldeNia.Platform.Core.Data.Enum;
+using IS.DaldeNia.DAL.Operation;
+using IS.DaldeNia.Platform.DAL.Operation;
 using Xunit;
 
 namespace IS.DaldeNia.Platform.DAL.Common.Tests
 {
     /// <summary>
-    /// Persons, payments, tariffs and special documents (forms), run as a calling program runs them.
+    /// Persons, operations, payments, tariffs and special documents (forms), run as a calling program runs them.
     /// </summary>
     [Collection("Current")]
     public class PersonsOperationsTests
@@ -71,6 +73,116 @@ namespace IS.DaldeNia.Platform.DAL.Common.Tests
                 AssertFailsAtConnection(Record.Exception(() =>
                     new PaymentDAO(unitOfWork).AutoAddPaidAction(new List<PaidAction> { charge }, 77000001000000001L, null, out errorMessage)));
                 Assert.Empty(charge.Payment);
+            }
+        }
+
+        /// <summary>
+        /// An operation DAO as a calling program writes it: it settles the charges before the final commit.
+        /// </summary>
+        private class ChargeSettlingOperationDAO : OperationDAOPlatform
+        {
+            public readonly List<string> Settled = new List<string>();
+
+            public ChargeSettlingOperationDAO(UnitOfWorkBase unitOfWork) : base(unitOfWork) { }
+
+            protected override void BeforeSaveOperation(long? charge_Id, long? oldCharge_Id, long operation_Id)
+            {
+                Settled.Add(oldCharge_Id + "->" + charge_Id + " of " + operation_Id);
+            }
+
+            public IQueryable<Core.Data.Operation> View { get { return DbSetView; } }
+        }
+
+        [Fact]
+        public void OperationSavedThroughCallersDaoRunsToTheConnectionBeforeItsCharges()
+        {
+            NoServer.Set();
+            using (var unitOfWork = new UnitOfWorkPlatform())
+            {
+                var dao = new ChargeSettlingOperationDAO(unitOfWork);
+                var operation = dao.Add(new Core.Data.Operation { OperationDate = new DateTime(2024, 3, 1), Person_Id = 3, Inspector_Id = 4 });
+                operation.PaidAction.Add(new PaidAction { Price = 500m, PaidActionType_Id = 1 });
+                string errorMessage = null;
+                IAbstractOperationDAO<Core.Data.Operation> saver = dao;
+
+                // Payments are bound first (the fee types are read), then the forms' states, the commit,
+                // and only then the caller's BeforeSaveOperation with the new operation's Id.
+                NoServer.AssertFailsAtConnection(() =>
+                    saver.Save(operation, 4, false, out errorMessage, 77000001000000001L, null, 5, null, false));
+                Assert.Empty(dao.Settled);
+                Assert.Equal(System.Data.Entity.EntityState.Added, dao.GetState(operation));
+                // Change tracking switched off for the save is on again after the failure.
+                Assert.True(unitOfWork.AutoDetectChangesEnabled);
+            }
+        }
+
+        [Fact]
+        public void OperationRulesThatNeedNoServer()
+        {
+            NoServer.Set();
+            using (var unitOfWork = new UnitOfWorkPlatform())
+            {
+                var dao = new ChargeSettlingOperationDAO(unitOfWork);
+                string errorMessage;
+                bool hookRan = false;
+
+                // An operation dated before 18.04.1958 is refused before anything is read.
+                var early = Assert.Throws<ApplicationException>(() => dao.SaveWithDelegate(new Core.Data.Operation { OperationDate = new DateTime(1958, 4, 17) },
+                    4, false, out errorMessage, 1, null, 5, null, () => hookRan = true));
+                Assert.Equal("Дата операции не может быть меньше 18.04.1958.", early.Message);
+                Assert.False(hookRan);
+                Assert.Empty(dao.Settled);
+
+                // Operations are read with each form's block and subtype.
+                var sql = dao.View.ToString();
+                Assert.Contains("[dbo].[OperationSpecialDocumentSet]", sql);
+                Assert.Contains("[dbo].[SpecialDocumentSet]", sql);
+                Assert.Contains("[dbo].[SpecialDocumentBlockSet]", sql);
+                Assert.Contains("[dbo].[SubtypeSet]", sql);
+
+                // Deleting first reads the submitted documents (to drop their photocopies) through a unit of work of its own.
+                NoServer.AssertFailsAtConnection(() => dao.Delete(7));
+                // Undoing the forms' issue wraps whatever fails, keeping the cause.
+                var undo = Record.Exception(() => dao.UndoSpecialDocumentIssue(7));
+                Assert.Equal("Откат бланков спецпродукции при удалении: возникли непредвиденные проблемы", undo.Message);
+                NoServer.AssertFailsAtConnection(() => { throw undo; });
+            }
+        }
+
+        [Fact]
+        public void OnlyRegion48RestrictsCreatingOperationsByOption139()
+        {
+            var saved = PlatformRegionOptionDAO._list;
+            var savedCodes = new[] { Current.InspectorateCode, Current.RegionCode };
+            var savedInspector = Current.Inspector;
+            var option = new RegionOption { OptionType_Id = 139, ValueData = "1", OptionType = new OptionType() };
+            PlatformRegionOptionDAO._list = new List<RegionOption> { option };
+            Current.InspectorateCode = 7;
+            Current.Inspector = new Inspector { Id = 4 };
+            try
+            {
+                using (var unitOfWork = new UnitOfWorkPlatform("nowhere", "db", "sa", "pw"))
+                {
+                    var dao = new ChargeSettlingOperationDAO(unitOfWork);
+                    Current.RegionCode = 47;
+                    Assert.True(dao.CanCreateOperation());
+
+                    // In region 48 with the option on, only an inspector allowed to always create may.
+                    Current.RegionCode = 48;
+                    Assert.False(dao.CanCreateOperation());
+                    Current.Inspector.IsAllowAlwaysCreateOperation = true;
+                    Assert.True(dao.CanCreateOperation());
+                    Current.Inspector.IsAllowAlwaysCreateOperation = false;
+                    option.ValueData = "0";
+                    Assert.True(dao.CanCreateOperation());
+                }
+            }
+            finally
+            {
+                PlatformRegionOptionDAO._list = saved;
+                Current.InspectorateCode = savedCodes[0];
+                Current.RegionCode = (byte)savedCodes[1];
+                Current.Inspector = savedInspector;
             }
         }
 
