@@ -209,12 +209,13 @@ namespace IS.DaldeNia.Platform.DAL.Common
                     }
                     else
                     {
+                        if (propertyType == typeof(DateTime)) propExpr = Expression.Convert(propExpr, typeof(DateTime?));
                         Expression nullExpr = Expression.Property(propExpr, "HasValue");
                         propExpr = Expression.Property(propExpr, "Value");
 
                         propExpr = Expression.Call(propExpr, "ToString", null, null);
                         propExpr = Expression.Call(propExpr, "ToUpper", null, null);
-                        propExpr = Expression.Call(propExpr, typeof(string).GetMethod("Contains"), Expression.Constant(value.ToUpper()));
+                        propExpr = Expression.Call(propExpr, typeof(string).GetMethod("Contains", new[] { typeof(string) }), Expression.Constant(value.ToUpper()));
                         propExpr = Expression.AndAlso(nullExpr, propExpr);
                     }
                     predicateBody = Expression.AndAlso(predicateBody, propExpr);

@@ -337,7 +337,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
 
     private static Expression BuildContainsExpression(Expression property, Type propertyType, string searchValue)
     {
-      MethodInfo method = typeof(string).GetMethod("Contains");
+      MethodInfo method = typeof(string).GetMethod("Contains", new[] { typeof(string) });
       Expression expressionBegin = null;
       // DateTime? passes this test too, but the .Value access in this branch only exists on
       // Nullable, so a non-nullable DateTime property fails here.

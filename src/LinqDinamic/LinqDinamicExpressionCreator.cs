@@ -37,7 +37,7 @@ namespace IS.DaldeNia.Platform.DAL.Common.LinqDinamic {
             return System.Linq.Expressions.Expression.LessThanOrEqual(e1, e2);
          }
          if (filterType.Equals(TypeTableFilterConsts.EQUALS, StringComparison.OrdinalIgnoreCase)) {
-            MemberExpression property = System.Linq.Expressions.Expression.Property(parameter, fieldName);
+            System.Linq.Expressions.Expression property = System.Linq.Enumerable.Aggregate(fieldName.Split('.'), (System.Linq.Expressions.Expression)parameter, System.Linq.Expressions.Expression.Property);
             // EQUALS rebuilds the comparison from the raw constant, so e2 must be a
             // ConstantExpression or a Convert of one; any other shape throws InvalidCastException.
             var c = e2 is ConstantExpression ? ((ConstantExpression)e2).Value : ((ConstantExpression)((UnaryExpression)e2).Operand).Value;

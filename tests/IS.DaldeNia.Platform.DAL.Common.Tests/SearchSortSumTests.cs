@@ -16,15 +16,17 @@ namespace IS.DaldeNia.Platform.DAL.Common.Tests
         public decimal Amount { get; set; }
         public DateTime? Date { get; set; }
         public bool Flag { get; set; }
+        public DateTime Created { get; set; }
+        public RegisterRow Parent { get; set; }
     }
 
     public class SearchSortSumTests
     {
         static readonly List<RegisterRow> Rows = new List<RegisterRow>
         {
-            new RegisterRow { Id = 1, Name = "Трактор МТЗ", Count = 3, Amount = 10.5m, Date = new DateTime(2020, 1, 2), Flag = true },
+            new RegisterRow { Id = 1, Name = "Трактор МТЗ", Count = 3, Amount = 10.5m, Date = new DateTime(2020, 1, 2), Flag = true, Created = new DateTime(2019, 3, 4) },
             new RegisterRow { Id = 2, Name = "трактор К-700", Count = 7, Amount = 20m, Date = new DateTime(2021, 5, 6), Flag = false },
-            new RegisterRow { Id = 3, Name = "Экскаватор", Count = 5, Amount = 1m, Date = null, Flag = true },
+            new RegisterRow { Id = 3, Name = "Экскаватор", Count = 5, Amount = 1m, Date = null, Flag = true, Parent = new RegisterRow { Count = 3 } },
         };
 
         static Dictionary<string, SearchItem> Search(params string[] keyValues)
@@ -85,6 +87,23 @@ namespace IS.DaldeNia.Platform.DAL.Common.Tests
 
             // No filters: every row, in the default order.
             Assert.Equal(new long[] { 2, 3, 1 }, Rows.GetSearchAndSort(new BaseQueryParam(), "Count:true").Select(x => x.Id).ToArray());
+        }
+
+        [Fact]
+        public void FiltersOnADateColumnAndOnALinkedRowsColumn()
+        {
+            // A date column that is never null, as the sign-in list's CreateAt.
+            var param = new BaseQueryParam { search = "{\"Created\":{\"Value\":\"2019\"}}", searchType = "{}" };
+            Assert.Equal(new long[] { 1 }, Rows.GetSearchAndSort(param, "Id").Select(x => x.Id).ToArray());
+
+            // EQUALS and OVER on a dotted path behave alike.
+            foreach (var type in new[] { "equals", "lessOrEquals" })
+            {
+                var search = Search("Parent.Count", "3");
+                var types = new Dictionary<string, string> { { "Parent.Count", type } };
+                Assert.Equal(new long[] { 3 }, Rows.AsQueryable().WhereDynamic(search, types).Select(x => x.Id).ToArray());
+                Assert.Equal(new long[] { 3 }, Rows.WhereDynamic(search, types).Select(x => x.Id).ToArray());
+            }
         }
 
         [Fact]
