@@ -338,7 +338,7 @@ namespace IS.DaldeNia.Platform.DAL.Common.Tests
         [Fact]
         public void FormNumberLimitIsReadFromAppConfig()
         {
-            // The code reads <LocalApplicationData>\Гостехнадзор Эксперт\appConfig.xml.
+            // The code reads appConfig.xml in the program's folder under the local application data.
             var file = AdministrationDAO.GetAppDataFolder() + @"\appConfig.xml";
             var saved = File.Exists(file) ? File.ReadAllText(file) : null;
             using (var unitOfWork = new UnitOfWorkPlatform("nowhere", "db", "sa", "pw"))

@@ -176,7 +176,7 @@ namespace IS.DaldeNia.Platform.DAL.Common.Tests
         {
             var item = new USMTCarRestrictionAboutRegistration
             {
-                ClaimAgency = "Гостехнадзор", ClaimAgencyOperator = "Оператор", ClaimAgencyRegionCode = "77",
+                ClaimAgency = "Инспекция", ClaimAgencyOperator = "Оператор", ClaimAgencyRegionCode = "77",
                 ClaimLossDate = new DateTime(2020, 4, 5), VehicleType = "Трактор", VehicleModel = "МТЗ-82",
                 VehicleProductionYear = 2010, WorkNumber = "123", VehicleVin = "XTA1", PassportSeries = "ВЕ",
                 PassportNumber = "123456", PassportDate = new DateTime(2010, 5, 6), StatePlateNumber = "1234"
@@ -205,7 +205,7 @@ namespace IS.DaldeNia.Platform.DAL.Common.Tests
         {
             var blank = new USMTWrittenOrStealingSpecialDocument
             {
-                ClaimAgency = "Гостехнадзор", ClaimLossDate = new DateTime(2020, 1, 2), BlankSpecialProductType = "ПСМ",
+                ClaimAgency = "Инспекция", ClaimLossDate = new DateTime(2020, 1, 2), BlankSpecialProductType = "ПСМ",
                 BlankSeries = "ВЕ", BlankNumberStart = "100", BlankNumberEnd = "199", BlankRegionCode = "77"
             };
             string blankXml = q.USMTWrittenOrStealingSpecialDocument(blank, new List<Photocopy>());
@@ -217,7 +217,7 @@ namespace IS.DaldeNia.Platform.DAL.Common.Tests
 
             var document = new USMTUnavailableDocuments
             {
-                ClaimAgency = "Гостехнадзор", ClaimLossDate = new DateTime(2020, 1, 2), DocumentSpecialProductType = "СОР",
+                ClaimAgency = "Инспекция", ClaimLossDate = new DateTime(2020, 1, 2), DocumentSpecialProductType = "СОР",
                 DocumentSeries = "АА", DocumentNumber = "654321", DocumentDate = new DateTime(2018, 8, 9)
             };
             string documentXml = q.UnavailableDocument(document, new List<Photocopy>());
@@ -233,7 +233,7 @@ namespace IS.DaldeNia.Platform.DAL.Common.Tests
         {
             var item = new USMTExcludeDateFromTheRegistry
             {
-                Type = type, ClaimNumber = 314, ClaimAgency = "Гостехнадзор", ClaimFoundDate = new DateTime(2021, 3, 4),
+                Type = type, ClaimNumber = 314, ClaimAgency = "Инспекция", ClaimFoundDate = new DateTime(2021, 3, 4),
                 ClaimFoundWhom = "ОВД", ClaimStatus = "Найдено", BlankNumberStart = "10", BlankNumberEnd = "20"
             };
             string xml = type == 1 ? q.ExcludeUSMTCarRestrictionAboutRegistration(item, new List<Photocopy>())
