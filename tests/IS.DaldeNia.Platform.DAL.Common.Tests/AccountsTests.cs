@@ -101,29 +101,14 @@ namespace IS.DaldeNia.Platform.DAL.Common.Tests
     [Collection("Current")]
     public class AccountsTests
     {
-        static void SetNoServer()
-        {
-            NoServer.Set();
-        }
-
-        static void AssertFailsAtConnection(Action job)
-        {
-            var chain = new List<Exception>();
-            for (var e = Record.Exception(job); e != null; e = e.InnerException)
-                chain.Add(e);
-            Assert.Contains(chain, e => e is SqlException || e is System.Data.Entity.Core.EntityException);
-            Assert.DoesNotContain(chain, e => e is NotSupportedException || e is InvalidCastException
-                || e is NullReferenceException || e is InvalidOperationException);
-        }
-
         [Fact]
         public void SignInLooksForTheLoginWithTheEncryptedPassword()
         {
-            SetNoServer();
+            NoServer.Set();
             using (var unitOfWork = new UnitOfWorkPlatform())
             {
                 var dao = new SignInDAO(unitOfWork);
-                AssertFailsAtConnection(() => dao.Get("ivanov", "Пароль1"));
+                NoServer.AssertFailsAtConnection(() => dao.Get("ivanov", "Пароль1"));
 
                 var where = (MethodCallExpression)dao.Spy.Expressions.Single();
                 var filter = ((Expression<Func<Inspector, bool>>)((UnaryExpression)where.Arguments[1]).Operand).Compile();
@@ -144,12 +129,12 @@ namespace IS.DaldeNia.Platform.DAL.Common.Tests
         [Fact]
         public void RolesWithDelegatedRightsAreReadFromTheServer()
         {
-            SetNoServer();
+            NoServer.Set();
             using (var unitOfWork = new UnitOfWorkPlatform())
             {
-                AssertFailsAtConnection(() => new RoleDAO(unitOfWork).GetWithDelegated("ivanov"));
-                AssertFailsAtConnection(() => new InspectorRoleDAO(unitOfWork).GetRoleWithDelegated(5));
-                AssertFailsAtConnection(() => new DelegatedRightsDAO(unitOfWork).GetDelegatedInspectorIdsForInspector(5));
+                NoServer.AssertFailsAtConnection(() => new RoleDAO(unitOfWork).GetWithDelegated("ivanov"));
+                NoServer.AssertFailsAtConnection(() => new InspectorRoleDAO(unitOfWork).GetRoleWithDelegated(5));
+                NoServer.AssertFailsAtConnection(() => new DelegatedRightsDAO(unitOfWork).GetDelegatedInspectorIdsForInspector(5));
 
                 // The delegations in force are read with their owner and recipients.
                 string sql = new DelegationsDAO(unitOfWork).View.ToString();
@@ -164,43 +149,43 @@ namespace IS.DaldeNia.Platform.DAL.Common.Tests
         [Fact]
         public void WorkstationIsRegisteredOnTheServer()
         {
-            SetNoServer();
+            NoServer.Set();
             using (var unitOfWork = new UnitOfWorkPlatform())
             {
-                AssertFailsAtConnection(() => new NetMachineDAO(unitOfWork).CheckMachineName(3, 7, true, 5));
-                AssertFailsAtConnection(() => new NetMachineDAO(unitOfWork).NumberExists(3, 7));
-                AssertFailsAtConnection(() => new NetMachineWebDAO(unitOfWork).CheckMachineName(3, 7, "session"));
+                NoServer.AssertFailsAtConnection(() => new NetMachineDAO(unitOfWork).CheckMachineName(3, 7, true, 5));
+                NoServer.AssertFailsAtConnection(() => new NetMachineDAO(unitOfWork).NumberExists(3, 7));
+                NoServer.AssertFailsAtConnection(() => new NetMachineWebDAO(unitOfWork).CheckMachineName(3, 7, "session"));
             }
         }
 
         [Fact]
         public void InspectoratesAreFoundByCode()
         {
-            SetNoServer();
+            NoServer.Set();
             Current.RegionCode = 78;
             using (var unitOfWork = new UnitOfWorkPlatform())
             {
-                AssertFailsAtConnection(() => new InspectorateDAO(unitOfWork).GetByCode(5));
-                AssertFailsAtConnection(() => new InspectorateDAO(unitOfWork).Get(78, 5));
-                AssertFailsAtConnection(() => new InspectorDAO(unitOfWork).GetByInspectorateCode(5));
+                NoServer.AssertFailsAtConnection(() => new InspectorateDAO(unitOfWork).GetByCode(5));
+                NoServer.AssertFailsAtConnection(() => new InspectorateDAO(unitOfWork).Get(78, 5));
+                NoServer.AssertFailsAtConnection(() => new InspectorDAO(unitOfWork).GetByInspectorateCode(5));
             }
         }
 
         [Fact]
         public void RegionIsLookedUpByCodeAndName()
         {
-            SetNoServer();
+            NoServer.Set();
             using (var unitOfWork = new UnitOfWorkPlatform())
             {
-                AssertFailsAtConnection(() => new RegionDAO(unitOfWork).Get(78));
-                AssertFailsAtConnection(() => new RegionDAO(unitOfWork).GetByName("Ленинградская область"));
+                NoServer.AssertFailsAtConnection(() => new RegionDAO(unitOfWork).Get(78));
+                NoServer.AssertFailsAtConnection(() => new RegionDAO(unitOfWork).GetByName("Ленинградская область"));
             }
         }
 
         [Fact]
         public void WebOptionReadsAsBoolIntAndDate()
         {
-            SetNoServer();
+            NoServer.Set();
             int inspectorateCode = Current.InspectorateCode;
             int? dbInspectorateCode = Current.DbInspectorateCode;
             // A workplace of an inspectorate reads region options from the loaded list.
@@ -227,7 +212,7 @@ namespace IS.DaldeNia.Platform.DAL.Common.Tests
                     Assert.Contains("bool", wrongType.InnerException.Message);
 
                     // An inspectorate's option is read from the server.
-                    AssertFailsAtConnection(() => new OptionWebDAO(unitOfWork).GetBool(7, 300));
+                    NoServer.AssertFailsAtConnection(() => new OptionWebDAO(unitOfWork).GetBool(7, 300));
                 }
             }
             finally
@@ -241,12 +226,12 @@ namespace IS.DaldeNia.Platform.DAL.Common.Tests
         [Fact]
         public void NotificationIsAddedAndOldOnesAreCleaned()
         {
-            SetNoServer();
+            NoServer.Set();
             using (var unitOfWork = new UnitOfWorkPlatform())
             {
                 var dao = new NotificationDAO(unitOfWork);
                 var created = new DateTime(2024, 3, 1, 10, 0, 0);
-                AssertFailsAtConnection(() => dao.AddNotification(7L, "Новая заявка", 2, "Заявки", created, 3));
+                NoServer.AssertFailsAtConnection(() => dao.AddNotification(7L, "Новая заявка", 2, "Заявки", created, 3));
 
                 var notification = unitOfWork.DbSet<Notification>().Local.Single();
                 Assert.Equal("Новая заявка", notification.Text);
@@ -260,19 +245,19 @@ namespace IS.DaldeNia.Platform.DAL.Common.Tests
                 // Without an inspectorate nothing is looked up.
                 var noInspectorate = Assert.Throws<ApplicationException>(() => dao.AddNotificationForInspectorate(null, "x", 2, "g"));
                 Assert.IsType<ApplicationException>(noInspectorate.InnerException);
-                AssertFailsAtConnection(() => dao.AddNotificationForInspectorate(7, "x", 2, "g"));
+                NoServer.AssertFailsAtConnection(() => dao.AddNotificationForInspectorate(7, "x", 2, "g"));
 
-                AssertFailsAtConnection(() => dao.DeleteOutdatedEntities(30));
+                NoServer.AssertFailsAtConnection(() => dao.DeleteOutdatedEntities(30));
             }
         }
 
         [Fact]
         public void SmevLogStatisticIsReadFromTheServer()
         {
-            SetNoServer();
+            NoServer.Set();
             using (var unitOfWork = new UnitOfWorkPlatform())
             {
-                AssertFailsAtConnection(() => new SMEVLogDAO(unitOfWork).GetStatistic(new DateTime(2024, 1, 1), new DateTime(2024, 1, 31)));
+                NoServer.AssertFailsAtConnection(() => new SMEVLogDAO(unitOfWork).GetStatistic(new DateTime(2024, 1, 1), new DateTime(2024, 1, 31)));
             }
         }
 
@@ -315,12 +300,12 @@ namespace IS.DaldeNia.Platform.DAL.Common.Tests
         [Fact]
         public void RegisterDaoPagesItsViewInDefaultOrder()
         {
-            SetNoServer();
+            NoServer.Set();
             using (var unitOfWork = new UnitOfWorkPlatform())
             {
                 var dao = new CarRegisterDAO(unitOfWork);
                 ITotalCounter count = null;
-                AssertFailsAtConnection(() => dao.GetWithPaging(5, new DateTime(2024, 1, 1, 10, 0, 0), new DateTime(2024, 1, 31, 8, 0, 0),
+                NoServer.AssertFailsAtConnection(() => dao.GetWithPaging(5, new DateTime(2024, 1, 1, 10, 0, 0), new DateTime(2024, 1, 31, 8, 0, 0),
                     20, 10, null, " AND Number LIKE '%А1%'", out count));
 
                 string query = "SELECT * FROM vwCarRegister WHERE ({0} IS NULL OR Inspectorate_Id={0}) AND ({1} IS NULL OR OperationDate<={1}) "

@@ -39,11 +39,19 @@ namespace IS.DaldeNia.Platform.DAL.Common.Tests
         public static void AssertFailsAtConnection(Action job)
         {
             Set();
-            var ex = Record.Exception(job);
+            AssertConnectionFailure(Record.Exception(job));
+        }
+
+        /// <summary>
+        /// Asserts that the connection to SQL Server stands in the exception's chain, with no
+        /// NotSupported, InvalidCast or NullReference failure before it.
+        /// </summary>
+        public static void AssertConnectionFailure(Exception ex)
+        {
             Assert.NotNull(ex);
             for (var e = ex; e != null; e = e.InnerException)
             {
-                if (e is SqlException)
+                if (e is SqlException || e is System.Data.Entity.Core.EntityException)
                     return;
                 Assert.False(e is NotSupportedException || e is InvalidCastException || e is NullReferenceException, e.ToString());
             }

@@ -20,17 +20,6 @@ namespace IS.DaldeNia.Platform.DAL.Common.Tests
     [Collection("Current")]
     public class PersonsOperationsTests
     {
-        private static void AssertFailsAtConnection(Exception ex)
-        {
-            for (var e = ex; e != null; e = e.InnerException)
-            {
-                if (e is EntityException || e is SqlException)
-                    return;
-                Assert.False(e is NotSupportedException || e is InvalidCastException || e is NullReferenceException, e.ToString());
-            }
-            Assert.True(false, "no connection failure in: " + ex);
-        }
-
         [Fact]
         public void SavingPersonWithNumberRunsToTheConnection()
         {
@@ -42,7 +31,7 @@ namespace IS.DaldeNia.Platform.DAL.Common.Tests
                 var person = dao.Add(new Person { FactualAdres = "ул. Ленина, 1" });
 
                 // The number is read inside the transaction from the persons of this workplace.
-                AssertFailsAtConnection(Record.Exception(() => dao.SaveWithNumber(person)));
+                NoServer.AssertConnectionFailure(Record.Exception(() => dao.SaveWithNumber(person)));
                 Assert.Null(person.LastDateEdit);
             }
         }
@@ -70,7 +59,7 @@ namespace IS.DaldeNia.Platform.DAL.Common.Tests
                 string errorMessage = null;
 
                 // The fee types, document types and budget codes are read first, then the person's open documents.
-                AssertFailsAtConnection(Record.Exception(() =>
+                NoServer.AssertConnectionFailure(Record.Exception(() =>
                     new PaymentDAO(unitOfWork).AutoAddPaidAction(new List<PaidAction> { charge }, 77000001000000001L, null, out errorMessage)));
                 Assert.Empty(charge.Payment);
             }
@@ -301,7 +290,7 @@ namespace IS.DaldeNia.Platform.DAL.Common.Tests
                 Assert.Contains("underlying provider failed on Open", issue.Message);
 
                 // Spoiling reloads the form with its states first.
-                AssertFailsAtConnection(Record.Exception(() => dao.Spoil(form, inspector, found.AddHours(1))));
+                NoServer.AssertConnectionFailure(Record.Exception(() => dao.Spoil(form, inspector, found.AddHours(1))));
             }
         }
 

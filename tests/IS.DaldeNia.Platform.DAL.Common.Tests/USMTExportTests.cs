@@ -34,16 +34,6 @@ namespace IS.DaldeNia.Platform.DAL.Common.Tests
             }
         }
 
-        private static bool FailsAtConnection(Exception ex)
-        {
-            for (var e = ex; e != null; e = e.InnerException)
-            {
-                if (e is SqlException || e is System.Data.Entity.Core.EntityException) return true;
-                if (e is NotSupportedException || e is InvalidCastException || e is NullReferenceException) return false;
-            }
-            return false;
-        }
-
         [Fact]
         public void Loader_StartedOnAWorker_ReportsTheExchangeServersConnectionFailure_AndEnds()
         {
@@ -71,7 +61,7 @@ namespace IS.DaldeNia.Platform.DAL.Common.Tests
             var state = Assert.IsType<AbstractUSMTLoader.USMTLoaderState>(report.UserState);
             Assert.StartsWith("Возникла ошибка при проверке версии модуля ФГИС УСМТ", state.log);
             Assert.IsType<ApplicationException>(error);
-            Assert.True(FailsAtConnection(error), error.ToString());
+            NoServer.AssertConnectionFailure(error);
         }
 
         [Fact]
@@ -153,10 +143,10 @@ namespace IS.DaldeNia.Platform.DAL.Common.Tests
             using (var uow = new UnitOfWorkPlatform())
             {
                 var ex = Record.Exception(() => new USMTErrorDAO(uow).CountErrorRecords());
-                Assert.True(FailsAtConnection(ex), ex?.ToString());
+                NoServer.AssertConnectionFailure(ex);
             }
             var clear = Record.Exception(() => AbstractUSMTLoader.ClearTransact());
-            Assert.True(FailsAtConnection(clear), clear?.ToString());
+            NoServer.AssertConnectionFailure(clear);
         }
     }
 }
