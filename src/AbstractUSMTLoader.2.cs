@@ -67,14 +67,12 @@ namespace IS.DaldeNia.Platform.DAL.Common
             {
                 using (var work = new UnitOfWorkPlatform())
                 {
-                    // A null timestamp becomes an empty string here, not null. Convert.ToInt64
-                    // turns an empty string into an exception when the value is read back.
-                    new PlatformRegionOptionDAO(work).Get(81).ValueData = maxSendedTimestampCar.ToString();
-                    new PlatformRegionOptionDAO(work).Get(99).ValueData = maxSendedTimestampTempReg.ToString();
-                    new PlatformRegionOptionDAO(work).Get(85).ValueData = maxSendedTimestampUdos.ToString();
-                    new PlatformRegionOptionDAO(work).Get(88).ValueData = maxSendedTimestampUdosTemp.ToString();
-                    new PlatformRegionOptionDAO(work).Get(86).ValueData = maxSendedTimestampAdm.ToString();
-                    new PlatformRegionOptionDAO(work).Get(87).ValueData = maxSendedTimestampSpec.ToString();
+                    new PlatformRegionOptionDAO(work).Get(81).ValueData = maxSendedTimestampCar?.ToString();
+                    new PlatformRegionOptionDAO(work).Get(99).ValueData = maxSendedTimestampTempReg?.ToString();
+                    new PlatformRegionOptionDAO(work).Get(85).ValueData = maxSendedTimestampUdos?.ToString();
+                    new PlatformRegionOptionDAO(work).Get(88).ValueData = maxSendedTimestampUdosTemp?.ToString();
+                    new PlatformRegionOptionDAO(work).Get(86).ValueData = maxSendedTimestampAdm?.ToString();
+                    new PlatformRegionOptionDAO(work).Get(87).ValueData = maxSendedTimestampSpec?.ToString();
                     work.SaveChanges();
                 }
             }
@@ -138,12 +136,12 @@ namespace IS.DaldeNia.Platform.DAL.Common
                 // again.
                 using (var work = new UnitOfWorkPlatform())
                 {
-                    new PlatformRegionOptionDAO(work).Get(81).ValueData = maxSendedTimestampCar.ToString();
-                    new PlatformRegionOptionDAO(work).Get(99).ValueData = maxSendedTimestampTempReg.ToString();
-                    new PlatformRegionOptionDAO(work).Get(85).ValueData = maxSendedTimestampUdos.ToString();
-                    new PlatformRegionOptionDAO(work).Get(88).ValueData = maxSendedTimestampUdosTemp.ToString();
-                    new PlatformRegionOptionDAO(work).Get(86).ValueData = maxSendedTimestampAdm.ToString();
-                    new PlatformRegionOptionDAO(work).Get(87).ValueData = maxSendedTimestampSpec.ToString();
+                    new PlatformRegionOptionDAO(work).Get(81).ValueData = maxSendedTimestampCar?.ToString();
+                    new PlatformRegionOptionDAO(work).Get(99).ValueData = maxSendedTimestampTempReg?.ToString();
+                    new PlatformRegionOptionDAO(work).Get(85).ValueData = maxSendedTimestampUdos?.ToString();
+                    new PlatformRegionOptionDAO(work).Get(88).ValueData = maxSendedTimestampUdosTemp?.ToString();
+                    new PlatformRegionOptionDAO(work).Get(86).ValueData = maxSendedTimestampAdm?.ToString();
+                    new PlatformRegionOptionDAO(work).Get(87).ValueData = maxSendedTimestampSpec?.ToString();
                     work.SaveChanges();
                 }
             }

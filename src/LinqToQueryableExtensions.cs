@@ -144,7 +144,10 @@ namespace IS.DaldeNia.Platform.DAL.Common
           {
             if (propInfo.PropertyType == typeof(DateTime?) || propInfo.PropertyType == typeof(DateTime))
             {
-              // Dates are matched by substring of their text form, not by range.
+              // Dates are matched by substring of their text form, not by range; a never-null date
+              // is read as DateTime? like a nullable one.
+              if (propInfo.PropertyType == typeof(DateTime))
+                property = Expression.Convert(property, typeof(DateTime?));
               expressionBegin = Expression.AndAlso(expressionBegin, Expression.NotEqual(property, Expression.Constant(null)));
               property = BuildContainsExpression(property, propInfo.PropertyType, searchValue);
             }
@@ -339,8 +342,8 @@ namespace IS.DaldeNia.Platform.DAL.Common
     {
       MethodInfo method = typeof(string).GetMethod("Contains", new[] { typeof(string) });
       Expression expressionBegin = null;
-      // DateTime? passes this test too, but the .Value access in this branch only exists on
-      // Nullable, so a non-nullable DateTime property fails here.
+      // The .Value access in this branch needs a DateTime?; WhereDynamic converts a never-null
+      // DateTime to it first.
       if (propertyType.FullName.IndexOf("System.DateTime") > -1)
         expressionBegin = Expression.Call(
                       Expression.Call(Expression.Property(property, "Value"), "ToString", null),
@@ -349,9 +352,9 @@ namespace IS.DaldeNia.Platform.DAL.Common
                   );
       else if (propertyType.FullName.IndexOf("System.Decimal") > -1)
       {
-        // StringConvert has separate decimal and decimal? overloads, so the argument type must
-        // match the property exactly.
-        Type type = propertyType.FullName.IndexOf("System.Nullable") > -1 ? typeof(decimal?) : typeof(decimal);
+        // StringConvert takes decimal? only, so the property is converted to it whatever its own
+        // type.
+        Type type = typeof(decimal?);
         MethodInfo stringConvertMethodInfo = typeof(System.Data.Entity.SqlServer.SqlFunctions).GetMethod("StringConvert", new Type[] { type, typeof(int?), typeof(int?) });
 
         // Formats to width 10 with 2 decimals, so 5.5 becomes "      5.50"; values needing more

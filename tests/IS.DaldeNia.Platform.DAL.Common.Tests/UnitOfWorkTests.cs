@@ -19,6 +19,20 @@ namespace IS.DaldeNia.Platform.DAL.Common.Tests
         public IQueryable<Inspectorate> Page(BaseQueryParam param) => GetAllQueryWithPagging(param);
     }
 
+    public class NotificationQueryDAO : NotificationDAO
+    {
+        public NotificationQueryDAO(UnitOfWorkBase unitOfWork) : base(unitOfWork) { }
+
+        public IQueryable<Notification> Query(BaseQueryParam param) => GetAllQuery(param);
+    }
+
+    public class PaidActionQueryDAO : PaidActionDAO
+    {
+        public PaidActionQueryDAO(UnitOfWorkBase unitOfWork) : base(unitOfWork) { }
+
+        public IQueryable<PaidAction> Query(BaseQueryParam param) => GetAllQuery(param);
+    }
+
     public class UnitOfWorkTests
     {
         [Fact]
@@ -94,6 +108,22 @@ namespace IS.DaldeNia.Platform.DAL.Common.Tests
                 Assert.Contains("ORDER BY [Project1].[C1] DESC", sql);
                 Assert.StartsWith("SELECT TOP (10)", sql);
                 Assert.Contains("WHERE [Project1].[row_number] > 20", sql);
+            }
+        }
+
+        [Fact]
+        public void NeverNullDateAndAmountFiltersAreMatchedAsText()
+        {
+            using (var unitOfWork = new UnitOfWorkPlatform("nowhere", "db", "sa", "pw"))
+            {
+                var dates = new NotificationQueryDAO(unitOfWork).Query(new BaseQueryParam { search = "{\"CreationDate\":{\"Value\":\"2024\"}}" }).ToString();
+                Assert.Contains("CAST( [Extent1].[CreationDate] AS datetime2) AS nvarchar(max)) END LIKE N'%2024%'", dates);
+
+                // Rest is worked out from the payments, not read from a column, so only the filter
+                // the paging builds can be seen here: the amount is converted to text both ways.
+                var amounts = new PaidActionQueryDAO(unitOfWork).Query(new BaseQueryParam { search = "{\"Rest\":{\"Value\":\"5,5\"}}" }).Expression.ToString();
+                Assert.Contains("StringConvert(Convert(x.Rest", amounts);
+                Assert.Contains(".Contains(\"5.5\")", amounts);
             }
         }
 
