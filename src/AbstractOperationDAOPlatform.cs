@@ -294,9 +294,10 @@ namespace IS.DaldeNia.Platform.DAL.Common
 
                         var editingState = oldDocument.CurrentState;
                         var oldStateChangeDate = editingState.ChangeDate;
-                        // Here only the Resolution subtype takes the resolution time, unlike at
-                        // issue, where ResolutionOnOffence also does.
-                        if (operation is IAdministrativeViolationOperation && (operation as IAdministrativeViolationOperation).GetResolutionCreatingDatetime != null && oldDocument.SpecialDocumentBlock != null && oldDocument.SpecialDocumentBlock.Subtype_Id == (long)Subtype.Resolution)
+                        // As at issue, the Resolution and ResolutionOnOffence subtypes take the
+                        // resolution time.
+                        if (operation is IAdministrativeViolationOperation && (operation as IAdministrativeViolationOperation).GetResolutionCreatingDatetime != null && oldDocument.SpecialDocumentBlock != null &&
+                            (oldDocument.SpecialDocumentBlock.Subtype_Id == (long)Subtype.Resolution || oldDocument.SpecialDocumentBlock.Subtype_Id == (long)Subtype.ResolutionOnOffence))
                         {
                             editingState.ChangeDate = (operation as IAdministrativeViolationOperation).GetResolutionCreatingDatetime.Value;
                         }
