@@ -62,7 +62,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
 			dateFrom = DateHelper.StartOfDay(dateFrom);
 			dateTo = DateHelper.EndOfDay(dateTo);
 
-			var queryPart = " * FROM " + viewName + " WHERE ({0} IS NULL OR Inspectorate_Id={0}) AND ({1} IS NULL OR OperationDate<={1}) AND ({2} IS NULL OR OperationDate>={2})";
+			var queryPart = " * FROM " + viewName + " WHERE ({0} IS NULL OR Inspectorate_Id={0}) AND ({1} IS NULL OR " + dateType + "<={1}) AND ({2} IS NULL OR " + dateType + ">={2})";
 			string s;
 			if (selectedItemsId == null || selectedItemsId.Count == 0)
 			{
@@ -92,7 +92,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
 			dateFrom = DateHelper.StartOfDay(dateFrom);
 			dateTo = DateHelper.EndOfDay(dateTo);
 
-			var queryPart = "SELECT * FROM " + viewName + " WHERE ({0} IS NULL OR Inspectorate_Id={0}) AND ({1} IS NULL OR OperationDate<={1}) AND ({2} IS NULL OR OperationDate>={2})";
+			var queryPart = "SELECT * FROM " + viewName + " WHERE ({0} IS NULL OR Inspectorate_Id={0}) AND ({1} IS NULL OR " + dateType + "<={1}) AND ({2} IS NULL OR " + dateType + ">={2})";
 
 			if (!string.IsNullOrWhiteSpace(search))
 			{
@@ -110,7 +110,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
 			dateFrom = DateHelper.StartOfDay(dateFrom);
 			dateTo = DateHelper.EndOfDay(dateTo);
 
-			var queryPart = "SELECT * FROM " + viewName + " WHERE ({0} IS NULL OR Inspectorate_Id={0}) AND ({1} IS NULL OR OperationDate<={1}) AND ({2} IS NULL OR OperationDate>={2})";
+			var queryPart = "SELECT * FROM " + viewName + " WHERE ({0} IS NULL OR Inspectorate_Id={0}) AND ({1} IS NULL OR " + dateType + "<={1}) AND ({2} IS NULL OR " + dateType + ">={2})";
 
 			if (!string.IsNullOrWhiteSpace(search))
 			{
