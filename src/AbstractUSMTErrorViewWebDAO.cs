@@ -128,6 +128,10 @@ namespace IS.DaldeNia.Platform.DAL.Common
                 string IdSTR = String.Join(",", selectedItemsId);
                 query = $"SELECT * FROM vwUSMTError WHERE Id IN ({IdSTR})";
             }
+            else
+            {
+                return new List<USMTErrorView>();
+            }
             return _unitOfWork.ExecuteQuery<USMTErrorView>(query).ToList();
         }
     }
