@@ -332,7 +332,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
 
                                 // The pattern is upper-cased Cyrillic, so a series containing
                                 // those capital letters clears the region code.
-                                if (data.Code != null && Regex.Match(data.Serie, "[йицгшщзъфыплджэячьбюё]".ToUpper()).Success)
+                                if (data.Code != null && data.Serie != null && Regex.Match(data.Serie, "[йицгшщзъфыплджэячьбюё]".ToUpper()).Success)
                                 {
                                     data.Code = 0;
                                 }
@@ -427,7 +427,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
                                          CorrectDate(data.OperationDate), ParamNull.NOT_NULL);
 
 
-                            if (data.Code != null && Regex.Match(data.Serie, "[йицгшщзъфыплджэячьбюё]".ToUpper()).Success)
+                            if (data.Code != null && data.Serie != null && Regex.Match(data.Serie, "[йицгшщзъфыплджэячьбюё]".ToUpper()).Success)
                             {
                                 data.Code = 0;
                             }
