@@ -439,7 +439,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
 
                                         // The unchanged check runs only for records with a stored
                                         // state. New records are always sent.
-                                        if (reportFederalTempCertificateSetOld != null)
+                                        if (reportFederalTempCertificateSet != null)
                                         {
                                             if (!string.IsNullOrWhiteSpace(certificateFromExpert.IdentityDocumentNumber))
                                             {
