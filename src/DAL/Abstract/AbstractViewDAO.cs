@@ -79,7 +79,7 @@ namespace IS.DaldeNia.Platform.DAL.Common.DAL.Abstract
         /// <returns>Данные для строки суммы</returns>
         protected List<KeyDecimalValue> GetAllQueryCount(BaseQueryParam param)
         {
-            if (param.summary != null)
+            if (param.summary != null && param.summary.Any())
             {
                 return _unitOfWork.ExecuteQuery<KeyDecimalValue>(GetSumByFieldString(param), null).ToList();
             }
