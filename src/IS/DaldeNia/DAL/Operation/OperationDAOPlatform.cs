@@ -144,7 +144,7 @@ namespace IS.DaldeNia.DAL.Operation
 
 			// A stub with only the id is attached and marked Deleted, so no load is needed before
 			// the delete.
-			DbSet.Add(operation);
+			DbSet.Attach(operation);
 			_unitOfWork._context.Entry(operation).State = System.Data.Entity.EntityState.Deleted;
 			_unitOfWork.SaveChanges();
 		}
