@@ -272,21 +272,24 @@ namespace IS.DaldeNia.Platform.DAL.Common.Infrastructure
                     value = $"{dateResult:yyyyMMdd}";
                 }
 
+                string rangeName = IsDateTime(nameField) ? (isDateTimeType ? nameField : $"CAST({nameField} as date)") : nameField;
+                string rangeValue = IsDateOrDateTime(nameField) && isDateTime && isDateTimeType ? dateResult.ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture) : value;
+
             if (!IsBoolean(nameField) && type.Equals(TypeTableFilterConsts.OVER, StringComparison.OrdinalIgnoreCase))
             {
-                    return $"{(IsDateOrDateTime(nameField) ? (IsDateTime(nameField) ? cancatName : nameField) : nameField)} > '{value}'";
+                    return $"{rangeName} > '{rangeValue}'";
             }
             if (!IsBoolean(nameField) && type.Equals(TypeTableFilterConsts.LESS, StringComparison.OrdinalIgnoreCase))
             {
-                    return $"{(IsDateOrDateTime(nameField) ? (IsDateTime(nameField) ? cancatName : nameField) : nameField)} < '{value}'";
+                    return $"{rangeName} < '{rangeValue}'";
             }
             if (!IsBoolean(nameField) && type.Equals(TypeTableFilterConsts.LESS_OR_EQUALS, StringComparison.OrdinalIgnoreCase))
             {
-                    return $"{(IsDateOrDateTime(nameField) ? (IsDateTime(nameField) ? cancatName : nameField) : nameField)} <= '{value}'";
+                    return $"{rangeName} <= '{rangeValue}'";
             }
             if (!IsBoolean(nameField) && type.Equals(TypeTableFilterConsts.OVER_OR_EQUALS, StringComparison.OrdinalIgnoreCase))
             {
-                    return $"{(IsDateOrDateTime(nameField) ? (IsDateTime(nameField) ? cancatName : nameField) : nameField)} >= '{value}'";
+                    return $"{rangeName} >= '{rangeValue}'";
             }
             if (!IsBoolean(nameField) && type.Equals(TypeTableFilterConsts.EQUALS, StringComparison.OrdinalIgnoreCase))
             {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using IS.DaldeNia.Platform.Common.Attributes;
 using IS.DaldeNia.Platform.Core.Data;
 using IS.DaldeNia.Platform.Core.Data.Infrastructure.ParamQuery;
 using IS.DaldeNia.Platform.DAL.Common;
@@ -16,6 +17,7 @@ namespace IS.DaldeNia.Platform.DAL.Common.Tests
         public decimal Amount { get; set; }
         public DateTime? Date { get; set; }
         public bool Flag { get; set; }
+        [DateTimeColumnFilter]
         public DateTime Created { get; set; }
         public RegisterRow Parent { get; set; }
     }
@@ -111,15 +113,17 @@ namespace IS.DaldeNia.Platform.DAL.Common.Tests
         {
             var builder = new BuildSearchConditionString<RegisterRow>();
             var search = "{\"Name\":{\"Value\":\"O'Neil\"},\"Count\":{\"Value\":\"5\"},\"Flag\":{\"Value\":\"true\"}," +
-                         "\"Date\":{\"Value\":\"02.01.2020\"},\"Amount\":{\"Value\":\"\"},\"Unknown\":{\"Value\":\"x\"}}";
-            var types = "{\"Count\":\"over\",\"Date\":\"equals\",\"Amount\":\"empty\"}";
+                         "\"Date\":{\"Value\":\"02.01.2020\"},\"Amount\":{\"Value\":\"\"},\"Unknown\":{\"Value\":\"x\"}," +
+                         "\"Created\":{\"Value\":\"02.01.2020\",\"type\":\"date\"}}";
+            var types = "{\"Count\":\"over\",\"Date\":\"equals\",\"Amount\":\"empty\",\"Created\":\"over\"}";
 
             Assert.Equal(
                 " AND CAST(Name as varchar(MAX)) like '%O''Neil%'" +
                 " AND Count > '5'" +
                 " AND Flag = 1" +
                 " AND Date = '20200102'" +
-                " AND ISNULL(Amount,'') = ''",
+                " AND ISNULL(Amount,'') = ''" +
+                " AND CAST(Created as date) > '20200102'",
                 builder.GetSearchString(search, types));
         }
 
