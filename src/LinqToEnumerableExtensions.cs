@@ -14,7 +14,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
     {
         public static IEnumerable<T> OrderDynamic<T>(this IEnumerable<T> list, string sortString, string defaultSortString) where T : class
         {
-            if (string.IsNullOrEmpty(sortString) && string.IsNullOrEmpty(defaultSortString))
+            if ((string.IsNullOrWhiteSpace(sortString) || sortString.IndexOf("undefined") != -1) && string.IsNullOrEmpty(defaultSortString))
             {
                 return list;
             }
@@ -209,9 +209,12 @@ namespace IS.DaldeNia.Platform.DAL.Common
                     }
                     else
                     {
-                        if (propertyType == typeof(DateTime)) propExpr = Expression.Convert(propExpr, typeof(DateTime?));
-                        Expression nullExpr = Expression.Property(propExpr, "HasValue");
-                        propExpr = Expression.Property(propExpr, "Value");
+                        Expression nullExpr = Expression.Constant(true);
+                        if (Nullable.GetUnderlyingType(propertyType) != null)
+                        {
+                            nullExpr = Expression.Property(propExpr, "HasValue");
+                            propExpr = Expression.Property(propExpr, "Value");
+                        }
 
                         propExpr = Expression.Call(propExpr, "ToString", null, null);
                         propExpr = Expression.Call(propExpr, "ToUpper", null, null);

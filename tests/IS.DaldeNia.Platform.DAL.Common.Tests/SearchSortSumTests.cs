@@ -71,6 +71,10 @@ namespace IS.DaldeNia.Platform.DAL.Common.Tests
         {
             var ids = Rows.AsQueryable().OrderDynamic("undefined:true", "Amount").Select(x => x.Id).ToArray();
             Assert.Equal(new long[] { 3, 1, 2 }, ids);
+
+            // With no default either, the rows stay in their order.
+            Assert.Equal(new long[] { 1, 2, 3 }, Rows.AsQueryable().OrderDynamic("undefined", null).Select(x => x.Id).ToArray());
+            Assert.Equal(new long[] { 1, 2, 3 }, Rows.OrderDynamic("undefined", null).Select(x => x.Id).ToArray());
         }
 
         [Fact]
