@@ -43,9 +43,8 @@ namespace IS.DaldeNia.Platform.DAL.Common
                         // With duplicateCheckDays = 1 and now 10:00, any notification with the
                         // same text since 10:00 yesterday blocks creation.
                         DateTime dateForCheck = creationDate.AddDays(-duplicateCheckDays.Value);
-                        // This windowed check compares text across all inspection offices, not
-                        // just this one.
-                        notification = _unitOfWork.DbSet<Notification>().Where(x => x.CreationDate >= dateForCheck && x.Text == text).ToList();
+                        // This windowed check compares text within this inspection office only.
+                        notification = _unitOfWork.DbSet<Notification>().Where(x => x.CreationDate >= dateForCheck && x.Text == text && x.Inspectorate_Id == inspectorateId).ToList();
                     }
                     else
                     {
@@ -71,9 +70,8 @@ namespace IS.DaldeNia.Platform.DAL.Common
                     }
                     foreach (var user in users)
                     {
-                        // Every row is created as important, whatever typeNotificationConst was
-                        // passed in.
-                        AddNotification(user.Inspectorate_Id, text, NotificationTypeConst.NotificationImportant, typeForGroup, creationDate, user.Id);
+                        // Every row is created with the typeNotificationConst passed in.
+                        AddNotification(user.Inspectorate_Id, text, typeNotificationConst, typeForGroup, creationDate, user.Id);
                     }
                 }
             }
@@ -233,7 +231,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
                     if (inspType == null)
                         throw new ApplicationException(string.Format("Не найдена инспекция с кодом {0}.", inspectorateCode));
 
-                    // Uses the default options: no duplicate check, and the passed type is not
+                    // Uses the default options: no duplicate check, and the passed type is
                     // applied to the rows.
                     AddNotificationForInspectorate(inspType.Id, text, typeNotificationConst, typeForGroup);
                 }
