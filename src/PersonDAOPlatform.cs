@@ -113,12 +113,12 @@ namespace IS.DaldeNia.Platform.DAL.Common
         /// <param name="person"></param>
         public void SaveWithNumber(Person person)
         {
-            // The number is read and the save committed inside one ReadCommitted transaction;
-            // ReadCommitted does not lock the range read by Max, so two concurrent saves can
-            // compute the same number.
+            // The number is read and the save committed inside one Serializable transaction;
+            // Serializable locks the range read by Max, so two concurrent saves cannot both
+            // commit the same number.
             using (var scope = new System.Transactions.TransactionScope(
                         System.Transactions.TransactionScopeOption.Required,
-                        new System.Transactions.TransactionOptions() { IsolationLevel = System.Transactions.IsolationLevel.ReadCommitted }
+                        new System.Transactions.TransactionOptions() { IsolationLevel = System.Transactions.IsolationLevel.Serializable }
                         ))
             {
                 // The number is set only here, after the transaction opens, so it reflects the
