@@ -75,9 +75,9 @@ namespace IS.DaldeNia.Platform.DAL.Common
         /// </summary>
         public string GetResultXmlById(Guid id)
         {
-            // If no message has this MessageId, FirstOrDefault returns null and reading ResultXml
-            // throws NullReferenceException.
-            return DbSet.FirstOrDefault(x => x.MessageId == id).ResultXml;
+            // If no message has this MessageId, null is returned.
+            USMTInformationMessage message = DbSet.FirstOrDefault(x => x.MessageId == id);
+            return message != null ? message.ResultXml : null;
         }
 
         /// <summary>
