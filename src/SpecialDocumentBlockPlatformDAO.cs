@@ -64,7 +64,8 @@ namespace IS.DaldeNia.Platform.DAL.Common
                                                 && ((x.StartNumber <= endNumber && x.EndNumber >= endNumber) ||
                                                     (x.StartNumber <= startNumber && x.EndNumber >= startNumber) ||
                                                     (x.StartNumber >= startNumber && x.EndNumber <= endNumber))
-                                                && x.Subtype.Id == typeId)
+                                                && x.Subtype.Id == typeId
+                                                && x.Id != blockId)
                                               .Include(x => x.ReceiptInvoiceWaybill)
                                               .FirstOrDefault();
             }
@@ -77,7 +78,8 @@ namespace IS.DaldeNia.Platform.DAL.Common
                                                     (x.StartNumber <= startNumber && x.EndNumber >= startNumber) ||
                                                     (x.StartNumber >= startNumber && x.EndNumber <= endNumber))
                                                 && x.Subtype.Id == typeId
-                                                && x.ReceiptInvoiceWaybill.Inspector.Inspectorate_Id == Current.Inspectorate_Id)
+                                                && x.ReceiptInvoiceWaybill.Inspector.Inspectorate_Id == Current.Inspectorate_Id
+                                                && x.Id != blockId)
                                               .Include(x => x.ReceiptInvoiceWaybill)
                                               .FirstOrDefault();
             }
