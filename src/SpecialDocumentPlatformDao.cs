@@ -208,8 +208,6 @@ namespace IS.DaldeNia.Platform.DAL.Common
             var highLimitCharacters = "";
             int highLimitDigits = 0;
 
-            var sdVal = sd.SpecialDocumentBlock.Serie + sd.Number.ToString();
-
             new PlatformOptionDAO(_unitOfWork).GetLimitsSpecialDocument(sd.SpecialDocumentBlock.InternalSubtype.SpecialDocumentType_Id.Value,
                                                            out lowLimitCharacters,
                                                            out lowLimitDigits,
@@ -220,13 +218,33 @@ namespace IS.DaldeNia.Platform.DAL.Common
             var highVal = highLimitCharacters + (highLimitDigits != 0 ? highLimitDigits.ToString() : "");
 
                                                                         
-            if ((lowVal.Length > 0 && sdVal.CompareTo(lowVal) >= 0 || lowVal.Length == 0) &&
-                (highVal.Length > 0 && sdVal.CompareTo(highVal) <= 0 || highVal.Length == 0))
+            if ((lowVal.Length > 0 && CompareWithLimit(sd, lowLimitCharacters, lowLimitDigits) >= 0 || lowVal.Length == 0) &&
+                (highVal.Length > 0 && CompareWithLimit(sd, highLimitCharacters, highLimitDigits) <= 0 || highVal.Length == 0))
             {
                 return true;
             }
 
             return false;
+        }
+
+        /// <summary>
+        /// Сравнение серии и номера бланка с границей ограничения
+        /// </summary>
+        private static int CompareWithLimit(SpecialDocument sd, string limitCharacters, int limitDigits)
+        {
+            if (!string.IsNullOrEmpty(limitCharacters))
+            {
+                int c = (sd.SpecialDocumentBlock.Serie ?? "").CompareTo(limitCharacters);
+                if (c != 0)
+                {
+                    return c;
+                }
+            }
+            if (limitDigits == 0)
+            {
+                return 0;
+            }
+            return sd.Number < limitDigits ? -1 : (sd.Number > limitDigits ? 1 : 0);
         }
 
         /// <summary>
@@ -341,7 +359,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
 
             if (query.Count > 0)
             {
-                return query.First(x => x.Number == query.Min(y => y.Number) && x.SpecialDocumentBlock.ReceiptInvoiceWaybill.OperationDate == query.Min(y => y.SpecialDocumentBlock.ReceiptInvoiceWaybill.OperationDate));                
+                return query.OrderBy(x => x.SpecialDocumentBlock.ReceiptInvoiceWaybill.OperationDate).ThenBy(x => x.Number).First();
             }
             return null;
         }

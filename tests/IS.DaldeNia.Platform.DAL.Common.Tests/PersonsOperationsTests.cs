@@ -346,8 +346,9 @@ namespace IS.DaldeNia.Platform.DAL.Common.Tests
                     Assert.True(inLimit(150));
                     Assert.True(inLimit(200));
                     Assert.False(inLimit(201));
-                    // Series and number are compared as text: AB99 sorts after AB200.
+                    // Numbers are compared as numbers, not as text.
                     Assert.False(inLimit(99));
+                    Assert.False(inLimit(1000));
 
                     // Without a limit for the form type every number passes.
                     File.WriteAllText(file, "<Settings><SvrLimit>CD 1-CD 9</SvrLimit></Settings>");
