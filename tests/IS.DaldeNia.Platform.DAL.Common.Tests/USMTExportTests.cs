@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data.SqlClient;
 using System.Linq;
@@ -134,6 +135,9 @@ namespace IS.DaldeNia.Platform.DAL.Common.Tests
             Assert.Contains("FROM USMTReportFederalCarSet c", query);
             Assert.Contains("LEFT JOIN CarSet car ON car.Number = CONVERT(bigint, SUBSTRING(CONVERT(varchar, c.Id), 2, LEN(CONVERT(varchar, c.Id))-1))", query);
             Assert.Contains("WHERE c.Inspectorate_Id=7 AND  c.UsmtExportDate BETWEEN ISNULL({0}, c.UsmtExportDate) AND ISNULL({1}, c.UsmtExportDate) AND CAST(c.Id AS nvarchar) LIKE {2}) r) y", query);
+
+            // No marked rows: no scratch table and no query.
+            Assert.Empty(new USMTCarWebDAO(null).GetByIds(new List<long>()));
         }
 
         [Fact]

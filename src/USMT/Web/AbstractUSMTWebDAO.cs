@@ -114,8 +114,7 @@ namespace IS.DaldeNia.Platform.DAL.Common.USMT.Web
             if (!string.IsNullOrWhiteSpace(search))
                 selectText += @" WHERE 1=1 " + search;
 
-            var r = new Random();
-            var tableNameNumber = r.Next(1, 130);
+            var tableNameNumber = Guid.NewGuid().ToString("N");
 
             if (selectedItemsId.Count > 0)
             {
@@ -161,7 +160,7 @@ namespace IS.DaldeNia.Platform.DAL.Common.USMT.Web
                         start_date, end_date, Id_).ToList();
 
             var data = _unitOfWork.ExecuteQuery<T>(
-                        AbstractDAO<T>.GetQueryByPaging(selectText, start, limit, sort) + @"; Drop Table temp"+tableNameNumber+@";",
+                        AbstractDAO<T>.GetQueryByPaging(selectText, start, limit, sort) + (selectedItemsId.Count > 0 ? @"; Drop Table temp"+tableNameNumber+@";" : ""),
                         start_date, end_date, Id_).ToList();
             
             return data;
@@ -177,8 +176,7 @@ namespace IS.DaldeNia.Platform.DAL.Common.USMT.Web
             if (!string.IsNullOrWhiteSpace(search))
                 selectText += @" WHERE 1 = 1" + search;
 
-            var r = new Random();
-            var tableNameNumber = r.Next(1, 130);
+            var tableNameNumber = Guid.NewGuid().ToString("N");
 
             if (selectedItemsId.Count > 0)
             {
@@ -221,7 +219,7 @@ namespace IS.DaldeNia.Platform.DAL.Common.USMT.Web
             }
 
             var data = _unitOfWork.ExecuteQuery<long>(
-                        selectText + @"; Drop Table temp" + tableNameNumber + @";",
+                        selectText + (selectedItemsId.Count > 0 ? @"; Drop Table temp" + tableNameNumber + @";" : ""),
                         start_date, end_date, Id_).ToList();
 
             return data;
@@ -229,8 +227,7 @@ namespace IS.DaldeNia.Platform.DAL.Common.USMT.Web
 
         public List<T> GetByIds(List<long> selectedItemsId)
         {
-            var r = new Random();
-            var tableNameNumber = r.Next(1, 130);
+            var tableNameNumber = Guid.NewGuid().ToString("N");
             var sql = string.Empty;
 
             if (selectedItemsId.Count > 0)
@@ -260,6 +257,9 @@ namespace IS.DaldeNia.Platform.DAL.Common.USMT.Web
 
                 sql = "Select " + GetSendFiled + ",t.Id FROM " + GetTableName + " t " + GetJOINForSelect + " WHERE EXISTS(Select * from temp" + tableNameNumber + " where Id = t.Id)";
             }
+
+            if (string.IsNullOrEmpty(sql))
+                return new List<T>();
 
             return _unitOfWork.ExecuteQuery<T>(sql).ToList();
         }
