@@ -200,7 +200,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
 
                     + (!string.IsNullOrWhiteSpace(Id) ? "AND CAST(t.NumDocRegional AS nvarchar) LIKE {1}" : "");
 
-                int tableNumber = new Random().Next(1, 130);
+                string tableNumber = Guid.NewGuid().ToString("N");
 
                 StringBuilder commandBuilder = new StringBuilder($"If(OBJECT_ID('temp{tableNumber}') Is Not Null) Begin" +
                     $" Drop Table temp{tableNumber} End; create table temp{tableNumber}( Id bigint);" +
