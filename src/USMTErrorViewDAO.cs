@@ -108,58 +108,58 @@ namespace IS.DaldeNia.Platform.DAL.Common
                             // The order is read, touch, read again. The first read must come
                             // before the UPDATE, or the old timestamp would be lost. CONVERT to
                             // bigint makes the timestamp printable as a number.
-                            var carTimestamp = _unitOfWork.ExecuteQuery<USMTCarView>("SELECT TOP(1) CONVERT(bigint, car.UpdateTimestamp) AS CarTimestamp from CarSet car WHERE car.Number = {0}", RecordId);
+                            var carTimestamp = _unitOfWork.ExecuteQuery<USMTCarView>("SELECT TOP(1) CONVERT(bigint, car.UpdateTimestamp) AS CarTimestamp from CarSet car WHERE car.Number = {0}", RecordId).ToList();
                             // The note is appended to the existing ErrorText, so earlier sends
                             // stay in the log.
-                            itemInDb.ErrorText += " Отправка " + System.DateTime.Now + " Timestamp " + (carTimestamp != null ? carTimestamp.FirstOrDefault().CarTimestamp.ToString() : "");
+                            itemInDb.ErrorText += " Отправка " + System.DateTime.Now + " Timestamp " + (carTimestamp.Count > 0 ? carTimestamp.FirstOrDefault().CarTimestamp.ToString() : "");
                             // Update UpdateTimestamp в CarSet
                             _unitOfWork.ExecuteCommand("UPDATE CarSet SET Number = Number WHERE Number = {0}", RecordId);
                             // Setting Number to itself changes no data but still counts as an
                             // update of the row, so UpdateTimestamp changes. This new value is
                             // read back for Timestamp_New.
-                            carTimestamp = _unitOfWork.ExecuteQuery<USMTCarView>("SELECT TOP(1) CONVERT(bigint, car.UpdateTimestamp) AS CarTimestamp from CarSet car WHERE car.Number = {0}", RecordId);
-                            itemInDb.ErrorText += "; Timestamp_New " + (carTimestamp != null ? carTimestamp.FirstOrDefault().CarTimestamp.ToString() : "");
+                            carTimestamp = _unitOfWork.ExecuteQuery<USMTCarView>("SELECT TOP(1) CONVERT(bigint, car.UpdateTimestamp) AS CarTimestamp from CarSet car WHERE car.Number = {0}", RecordId).ToList();
+                            itemInDb.ErrorText += "; Timestamp_New " + (carTimestamp.Count > 0 ? carTimestamp.FirstOrDefault().CarTimestamp.ToString() : "");
                             break;
                         case "AdmViolation":
-                            var violationTimestamp = _unitOfWork.ExecuteQuery<USMTAdministrativeViolationView>("SELECT TOP(1) CONVERT(bigint, oa.UpdateTimestamp) AS ViolationTimestamp FROM OperationSet_AdministrativeViolation as oa WHERE oa.Id = {0}", RecordId);
-                            itemInDb.ErrorText += " Отправка " + System.DateTime.Now + " Timestamp " + (violationTimestamp != null ? violationTimestamp.FirstOrDefault().ViolationTimestamp.ToString() : "");
+                            var violationTimestamp = _unitOfWork.ExecuteQuery<USMTAdministrativeViolationView>("SELECT TOP(1) CONVERT(bigint, oa.UpdateTimestamp) AS ViolationTimestamp FROM OperationSet_AdministrativeViolation as oa WHERE oa.Id = {0}", RecordId).ToList();
+                            itemInDb.ErrorText += " Отправка " + System.DateTime.Now + " Timestamp " + (violationTimestamp.Count > 0 ? violationTimestamp.FirstOrDefault().ViolationTimestamp.ToString() : "");
                             // Setting a column to itself counts as an update, so UpdateTimestamp
                             // changes and the row is picked up for sending again.
                             _unitOfWork.ExecuteCommand("UPDATE OperationSet_AdministrativeViolation SET ArticleViolations_Id = ArticleViolations_Id WHERE Id = {0}", RecordId);
                             // Update UpdateTimestamp в OperationSet_AdministrativeViolation
-                            violationTimestamp = _unitOfWork.ExecuteQuery<USMTAdministrativeViolationView>("SELECT TOP(1) CONVERT(bigint, oa.UpdateTimestamp) AS ViolationTimestamp FROM OperationSet_AdministrativeViolation as oa WHERE oa.Id = {0}", RecordId);
-                            itemInDb.ErrorText += "; Timestamp_New " + (violationTimestamp != null ? violationTimestamp.FirstOrDefault().ViolationTimestamp.ToString() : "");
+                            violationTimestamp = _unitOfWork.ExecuteQuery<USMTAdministrativeViolationView>("SELECT TOP(1) CONVERT(bigint, oa.UpdateTimestamp) AS ViolationTimestamp FROM OperationSet_AdministrativeViolation as oa WHERE oa.Id = {0}", RecordId).ToList();
+                            itemInDb.ErrorText += "; Timestamp_New " + (violationTimestamp.Count > 0 ? violationTimestamp.FirstOrDefault().ViolationTimestamp.ToString() : "");
                             break;
                         case "Certificate":
                             {
                                 // Certificates are keyed by Operation_Id in PersonSet, not by the
                                 // RecordId parsed above.
-                                var certificateTimestamp = _unitOfWork.ExecuteQuery<USMTCertificateView>("SELECT TOP(1) CONVERT(bigint, co.UpdateTimestamp) AS CertificateTimestamp FROM PersonSet as co WHERE co.Id = {0}", item.Operation_Id);
-                                itemInDb.ErrorText += " Отправка " + System.DateTime.Now + " Timestamp " + (certificateTimestamp != null ? certificateTimestamp.FirstOrDefault().CertificateTimestamp.ToString() : "");
+                                var certificateTimestamp = _unitOfWork.ExecuteQuery<USMTCertificateView>("SELECT TOP(1) CONVERT(bigint, co.UpdateTimestamp) AS CertificateTimestamp FROM PersonSet as co WHERE co.Id = {0}", item.Operation_Id).ToList();
+                                itemInDb.ErrorText += " Отправка " + System.DateTime.Now + " Timestamp " + (certificateTimestamp.Count > 0 ? certificateTimestamp.FirstOrDefault().CertificateTimestamp.ToString() : "");
                                 _unitOfWork.ExecuteCommand("UPDATE PersonSet SET Number = Number WHERE Id = {0}", item.Operation_Id);
-                                certificateTimestamp = _unitOfWork.ExecuteQuery<USMTCertificateView>("SELECT TOP(1) CONVERT(bigint, co.UpdateTimestamp) AS CertificateTimestamp FROM PersonSet as co WHERE co.Id = {0}", item.Operation_Id);
-                                itemInDb.ErrorText += "; Timestamp_New " + (certificateTimestamp != null ? certificateTimestamp.FirstOrDefault().CertificateTimestamp.ToString() : "");
+                                certificateTimestamp = _unitOfWork.ExecuteQuery<USMTCertificateView>("SELECT TOP(1) CONVERT(bigint, co.UpdateTimestamp) AS CertificateTimestamp FROM PersonSet as co WHERE co.Id = {0}", item.Operation_Id).ToList();
+                                itemInDb.ErrorText += "; Timestamp_New " + (certificateTimestamp.Count > 0 ? certificateTimestamp.FirstOrDefault().CertificateTimestamp.ToString() : "");
                             }
                             break;
                         case "TempCertificate":
                             {
                                 // This is the same PersonSet touch as for Certificate, keyed by
                                 // Operation_Id.
-                                var certificateTimestamp = _unitOfWork.ExecuteQuery<USMTCertificateView>("SELECT TOP(1) CONVERT(bigint, co.UpdateTimestamp) AS CertificateTimestamp FROM PersonSet as co WHERE co.Id = {0}", item.Operation_Id);
-                                itemInDb.ErrorText += " Отправка " + System.DateTime.Now + " Timestamp " + (certificateTimestamp != null ? certificateTimestamp.FirstOrDefault().CertificateTimestamp.ToString() : "");
+                                var certificateTimestamp = _unitOfWork.ExecuteQuery<USMTCertificateView>("SELECT TOP(1) CONVERT(bigint, co.UpdateTimestamp) AS CertificateTimestamp FROM PersonSet as co WHERE co.Id = {0}", item.Operation_Id).ToList();
+                                itemInDb.ErrorText += " Отправка " + System.DateTime.Now + " Timestamp " + (certificateTimestamp.Count > 0 ? certificateTimestamp.FirstOrDefault().CertificateTimestamp.ToString() : "");
                                 _unitOfWork.ExecuteCommand("UPDATE PersonSet SET Number = Number WHERE Id = {0}", item.Operation_Id);
-                                certificateTimestamp = _unitOfWork.ExecuteQuery<USMTCertificateView>("SELECT TOP(1) CONVERT(bigint, co.UpdateTimestamp) AS CertificateTimestamp FROM PersonSet as co WHERE co.Id = {0}", item.Operation_Id);
-                                itemInDb.ErrorText += "; Timestamp_New " + (certificateTimestamp != null ? certificateTimestamp.FirstOrDefault().CertificateTimestamp.ToString() : "");
+                                certificateTimestamp = _unitOfWork.ExecuteQuery<USMTCertificateView>("SELECT TOP(1) CONVERT(bigint, co.UpdateTimestamp) AS CertificateTimestamp FROM PersonSet as co WHERE co.Id = {0}", item.Operation_Id).ToList();
+                                itemInDb.ErrorText += "; Timestamp_New " + (certificateTimestamp.Count > 0 ? certificateTimestamp.FirstOrDefault().CertificateTimestamp.ToString() : "");
                             }
                             break;
                         case "SpecialDocument":
                             // This follows the same read, touch, read pattern, keyed by the parsed
                             // RecordId.
-                            var specialDocumentTimestamp = _unitOfWork.ExecuteQuery<USMTSpecialDocumentView>("SELECT TOP(1) CONVERT(bigint, ss.UpdateTimestamp) AS SpecialDocumentTimestamp FROM SpecialDocumentSet ss WHERE ss.Id = {0}", RecordId);
-                            itemInDb.ErrorText += " Отправка " + System.DateTime.Now + " Timestamp " + (specialDocumentTimestamp != null ? specialDocumentTimestamp.FirstOrDefault().SpecialDocumentTimestamp.ToString() : "");
+                            var specialDocumentTimestamp = _unitOfWork.ExecuteQuery<USMTSpecialDocumentView>("SELECT TOP(1) CONVERT(bigint, ss.UpdateTimestamp) AS SpecialDocumentTimestamp FROM SpecialDocumentSet ss WHERE ss.Id = {0}", RecordId).ToList();
+                            itemInDb.ErrorText += " Отправка " + System.DateTime.Now + " Timestamp " + (specialDocumentTimestamp.Count > 0 ? specialDocumentTimestamp.FirstOrDefault().SpecialDocumentTimestamp.ToString() : "");
                             _unitOfWork.ExecuteCommand("UPDATE SpecialDocumentSet SET Number = Number WHERE Id = {0}", RecordId);
-                            specialDocumentTimestamp = _unitOfWork.ExecuteQuery<USMTSpecialDocumentView>("SELECT TOP(1) CONVERT(bigint, ss.UpdateTimestamp) AS SpecialDocumentTimestamp FROM SpecialDocumentSet ss WHERE ss.Id = {0}", RecordId);
-                            itemInDb.ErrorText += "; Timestamp_New " + (specialDocumentTimestamp != null ? specialDocumentTimestamp.FirstOrDefault().SpecialDocumentTimestamp.ToString() : "");
+                            specialDocumentTimestamp = _unitOfWork.ExecuteQuery<USMTSpecialDocumentView>("SELECT TOP(1) CONVERT(bigint, ss.UpdateTimestamp) AS SpecialDocumentTimestamp FROM SpecialDocumentSet ss WHERE ss.Id = {0}", RecordId).ToList();
+                            itemInDb.ErrorText += "; Timestamp_New " + (specialDocumentTimestamp.Count > 0 ? specialDocumentTimestamp.FirstOrDefault().SpecialDocumentTimestamp.ToString() : "");
                             break;
                         case "TempReg":
                             // The query is materialised into a list, so the Count check shows
