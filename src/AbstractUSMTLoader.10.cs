@@ -325,7 +325,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
                                             }
                                         }
 
-                                        if (recordOldFix != null)
+                                        if (recordOld != null)
                                         {
                                             // For document type 21, all spaces are removed, the
                                             // first four characters become the series and the rest
