@@ -20,7 +20,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
     /// </summary>
     public static IQueryable<T> OrderDynamic<T>(this IQueryable<T> list, string sortString, string defaultSortString) where T : Core.Data.DomainObject
     {
-      if (!string.IsNullOrWhiteSpace(sortString) || !string.IsNullOrWhiteSpace(defaultSortString))
+      if ((!string.IsNullOrWhiteSpace(sortString) && sortString.IndexOf("undefined") == -1) || !string.IsNullOrWhiteSpace(defaultSortString))
       {
         string orderMethodName;
         // Key is the property path, Value is true only when the part after ':' is exactly "true";
