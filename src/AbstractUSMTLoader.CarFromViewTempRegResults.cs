@@ -253,12 +253,12 @@ namespace IS.DaldeNia.Platform.DAL.Common
         private void UpdateUSMTTempRegistration(UnitOfWorkPlatform uow, SqlConnection connection, Guid sessionId)
         {
             //сведения об отправке выпуска ВР
-            var fedBoxTempReg = GetResults(connection, sessionId, 1);
+            var statusRows = GetResults(connection, sessionId, 1);
 
             // Each result row is handled and saved independently. The key is read from column 0,
-            // confirmation from column 3 and status from column 4. Column 4 is cast directly to
+            // the error flag from column 3 and status from column 4. Column 4 is cast directly to
             // int, so a null or non-int value throws.
-            foreach (var item in fedBoxTempReg)
+            foreach (var item in statusRows)
             {
                 var docNum = item[0] != null ? item[0].ToString() : "";
                 docNum = new System.Text.RegularExpressions.Regex("[^\\d]").Replace(docNum, "");
@@ -268,7 +268,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
                 // rows not yet handled.
                 long id = long.Parse(docNum);
                 int confirmStatus = (int)item[4];
-                bool? confirmed = (bool?)item[3];
+                bool? isError = (bool?)item[3];
                 // Only rows whose reported status is 3 or 4 are processed. Rows with any other
                 // status are skipped, and nothing is saved for them.
                 if (confirmStatus == 4 || confirmStatus == 3)
@@ -278,12 +278,12 @@ namespace IS.DaldeNia.Platform.DAL.Common
                     var tempreg = uow.DbSet<USMTReportFederalTempRegSet>().Where(x => x.Id == id).FirstOrDefault();
                     if (tempreg != null)
                     {
-                        // An explicit confirmation flag takes precedence over the numeric status:
+                        // An explicit error flag takes precedence over the numeric status:
                         // true maps to 4 and false maps to 3. The row's own status is used only
-                        // when the flag is null. So a row reported as 4 with confirmed = false
+                        // when the flag is null. So a row reported as 4 with isError = false
                         // ends up as 3.
-                        if (confirmed.HasValue)
-                            tempreg.ConfirmStatus = confirmed.Value ? 4 : 3;
+                        if (isError.HasValue)
+                            tempreg.ConfirmStatus = isError.Value ? 4 : 3;
                         else
                             tempreg.ConfirmStatus = confirmStatus;
 
@@ -418,53 +418,53 @@ namespace IS.DaldeNia.Platform.DAL.Common
                             // There is at most one error row per record and table name. It is
                             // reused on each rejection, so ErrorText and the export date are
                             // overwritten rather than accumulated across sessions.
-                            var usmError = uow.DbSet<USMTError>().Where(x => x.RecordId == id && x.TableName == "TempReg").FirstOrDefault();
-                            if (usmError == null)
+                            var usmtError = uow.DbSet<USMTError>().Where(x => x.RecordId == id && x.TableName == "TempReg").FirstOrDefault();
+                            if (usmtError == null)
                             {
-                                usmError = new USMTError();
+                                usmtError = new USMTError();
                                 // A new row is added to the set before its fields are filled.
                                 // Entity Framework tracks the instance, so the assignments below
                                 // still reach the database on save.
-                                uow.DbSet<USMTError>().Add(usmError);
+                                uow.DbSet<USMTError>().Add(usmtError);
                             }
                             // TableName and RecordId are set again for an existing row, so the
                             // lookup keys above stay consistent for new and reused rows alike.
-                            usmError.TableName = "TempReg";
-                            usmError.RecordId = id;
+                            usmtError.TableName = "TempReg";
+                            usmtError.RecordId = id;
 
-                            usmError.PersonName = tempreg.PersonName;
+                            usmtError.PersonName = tempreg.PersonName;
                             // Concatenation with a null IssuedGrz still yields the label on its
                             // own.
-                            usmError.Data = "Гос.рег.знак: " + tempreg.IssuedGrz;
-                            usmError.OperationDate = tempreg.OperationDate;
-                            usmError.OperationType = "Врем. рег.";
+                            usmtError.Data = "Гос.рег.знак: " + tempreg.IssuedGrz;
+                            usmtError.OperationDate = tempreg.OperationDate;
+                            usmtError.OperationType = "Врем. рег.";
 
                             // These results are fetched again for every rejected record inside the
                             // outer loop. Each matching result adds its text followed by "; ". For
                             // example, two matching results with texts "A" and "B" give "A; B; ".
                             // If nothing matches, the text is empty.
-                            var allTempRegResults = GetResults(connection, sessionId, 2);
-                            var txt = "";
-                            foreach (var res in allTempRegResults)
+                            var errorRows = GetResults(connection, sessionId, 2);
+                            var errorText = "";
+                            foreach (var errorRow in errorRows)
                             {
-                                var regexp2 = res[0] != null ? res[0].ToString() : "";
+                                var errorRowKey = errorRow[0] != null ? errorRow[0].ToString() : "";
                                 // This applies the same digit-only key normalization as the outer
                                 // loop. Matching depends on both sides being stripped the same
                                 // way. An empty key here also makes long.Parse throw.
-                                regexp2 = new System.Text.RegularExpressions.Regex("[^\\d]").Replace(regexp2, "");
-                                if (long.Parse(regexp2) == id)
+                                errorRowKey = new System.Text.RegularExpressions.Regex("[^\\d]").Replace(errorRowKey, "");
+                                if (long.Parse(errorRowKey) == id)
                                 {
                                     // A result whose text column is null adds nothing, not even
                                     // the separator.
-                                    txt += res[4] != null ? res[4].ToString() + "; " : "";
+                                    errorText += errorRow[4] != null ? errorRow[4].ToString() + "; " : "";
                                 }
                             }
-                            usmError.ErrorText = txt;
-                            usmError.UsmtExportDate = DateTime.Now;
+                            usmtError.ErrorText = errorText;
+                            usmtError.UsmtExportDate = DateTime.Now;
                             // The stored error status is always 3 here. It is independent of the
                             // record's ConfirmStatus of 4.
-                            usmError.Status = 3;
-                            usmError.Inspectorate_Id = tempreg.Inspectorate_Id;
+                            usmtError.Status = 3;
+                            usmtError.Inspectorate_Id = tempreg.Inspectorate_Id;
                         }
 
                         //комитим измения

@@ -225,23 +225,23 @@ namespace IS.DaldeNia.Platform.DAL.Common
                         // duplicated.
                         if (carSet.ConfirmStatus == 4)
                         {
-                            USMTError errSet = uow.DbSet<USMTError>().FirstOrDefault(x => x.RecordId == numDoc && x.TableName == "Car");
-                            if (errSet == null)
+                            USMTError usmtError = uow.DbSet<USMTError>().FirstOrDefault(x => x.RecordId == numDoc && x.TableName == "Car");
+                            if (usmtError == null)
                             {
-                                errSet = new USMTError();
+                                usmtError = new USMTError();
                                 // A new entry is added to the set before its fields are filled; it
                                 // is written only at the save below.
-                                uow.DbSet<USMTError>().Add(errSet);
+                                uow.DbSet<USMTError>().Add(usmtError);
                             }
 
-                            errSet.TableName = "Car";
-                            errSet.RecordId = numDoc;
-                            errSet.PersonName = carSet.PersonName;
-                            errSet.Data = "Гос.рег.знак: " + carSet.IssuedGrz;
-                            errSet.OperationDate = carSet.OperationDate;
+                            usmtError.TableName = "Car";
+                            usmtError.RecordId = numDoc;
+                            usmtError.PersonName = carSet.PersonName;
+                            usmtError.Data = "Гос.рег.знак: " + carSet.IssuedGrz;
+                            usmtError.OperationDate = carSet.OperationDate;
                             // Only an archive flag of exactly true counts as deregistration; false
                             // and null are both treated as registration or change.
-                            errSet.OperationType = carSet.IsArchive == true ? "Снята с учета" : "Постановка/Изменение";
+                            usmtError.OperationType = carSet.IsArchive == true ? "Снята с учета" : "Постановка/Изменение";
 
                             // Error rows are fetched again for every rejected record, and the
                             // whole set is scanned each time to find messages for this operation
@@ -265,10 +265,10 @@ namespace IS.DaldeNia.Platform.DAL.Common
                                 }
                             }
 
-                            errSet.ErrorText = errText;
-                            errSet.UsmtExportDate = DateTime.Now;
-                            errSet.Status = 3;
-                            errSet.Inspectorate_Id = carSet.Inspectorate_Id;
+                            usmtError.ErrorText = errText;
+                            usmtError.UsmtExportDate = DateTime.Now;
+                            usmtError.Status = 3;
+                            usmtError.Inspectorate_Id = carSet.Inspectorate_Id;
                         }
 
                         // Changes are saved once per matched record, so records handled before an

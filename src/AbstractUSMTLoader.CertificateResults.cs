@@ -29,95 +29,95 @@ namespace IS.DaldeNia.Platform.DAL.Common
                 long docLongId = long.Parse(docId);
 
                 int confirmStatus = (int)item[4];
-                bool? isConfirmed = (bool?)item[3];
+                bool? isError = (bool?)item[3];
                 
                 // Only results with status 3 or 4 are applied. Any other status leaves the record
                 // untouched.
                 if (confirmStatus == 4 || confirmStatus == 3)
                 {
-                    USMTReportFederalCertificateSet val = uow.DbSet<USMTReportFederalCertificateSet>().FirstOrDefault(x => x.Id == docLongId);
-                    if (val != null)
+                    USMTReportFederalCertificateSet certificate = uow.DbSet<USMTReportFederalCertificateSet>().FirstOrDefault(x => x.Id == docLongId);
+                    if (certificate != null)
                     {
                         
-                        // An explicit confirmation flag takes priority over the status code: true
+                        // An explicit error flag takes priority over the status code: true
                         // sets 4 and false sets 3. Only a null flag keeps the result's own status.
-                        if (isConfirmed.HasValue)
+                        if (isError.HasValue)
                         {
-                            val.ConfirmStatus = (isConfirmed.Value == true) ? 4 : 3;
+                            certificate.ConfirmStatus = (isError.Value == true) ? 4 : 3;
                         }
                         else
                         {
-                            val.ConfirmStatus = confirmStatus;
+                            certificate.ConfirmStatus = confirmStatus;
                         }
                         
                         // Status 3 is the confirmed outcome here. It stamps the transfer date and
                         // promotes pending edits.
-                        if (val.ConfirmStatus == 3)
+                        if (certificate.ConfirmStatus == 3)
                         {
-                            val.LastSuccessfulTransferDate = DateTime.Now;
+                            certificate.LastSuccessfulTransferDate = DateTime.Now;
                         }
                         // Each pending "_new" value is copied over the current one and then
                         // cleared, so a repeated result for the same record cannot apply it twice.
                         // A null pending value also overwrites the current value with null.
-                        if (val.ConfirmStatus == 3 && val.RecordEditType == AbstractUSMTLoader.USMTRecordEditType.Edit)
+                        if (certificate.ConfirmStatus == 3 && certificate.RecordEditType == AbstractUSMTLoader.USMTRecordEditType.Edit)
                         {
-                            val.Surname = val.Surname_new;
-                            val.Surname_new = null;
-                            val.Firstname = val.Firstname_new;
-                            val.Firstname_new = null;
-                            val.Middlename = val.Middlename_new;
-                            val.Middlename_new = null;
-                            val.Address = val.Address_new;
-                            val.Address_new = null;
-                            val.IdentityDocumentSerie = val.IdentityDocumentSerie_new;
-                            val.IdentityDocumentSerie_new = null;
-                            val.IdentityDocumentNum = val.IdentityDocumentNum_new;
-                            val.IdentityDocumentNum_new = null;
-                            val.IdentityDocumentTypeCode = val.IdentityDocumentTypeCode_new;
-                            val.IdentityDocumentTypeCode_new = null;
-                            val.IdentityDocumentIssueDate = val.IdentityDocumentIssueDate_new;
-                            val.IdentityDocumentIssueDate_new = null;
-                            val.IdentityDocumentIssued = val.IdentityDocumentIssued_new;
-                            val.IdentityDocumentIssued_new = null;
-                            val.IsTemp = val.IsTemp_new;
-                            val.IsTemp_new = null;
-                            val.Serie = val.Serie_new;
-                            val.Serie_new = null;
-                            val.Number = val.Number_new;
-                            val.Number_new = null;
-                            val.OperationDate = val.OperationDate_new;
-                            val.OperationDate_new = null;
-                            val.EndDate = val.EndDate_new;
-                            val.EndDate_new = null;
-                            val.InspectorateName = val.InspectorateName_new;
-                            val.InspectorateName_new = null;
+                            certificate.Surname = certificate.Surname_new;
+                            certificate.Surname_new = null;
+                            certificate.Firstname = certificate.Firstname_new;
+                            certificate.Firstname_new = null;
+                            certificate.Middlename = certificate.Middlename_new;
+                            certificate.Middlename_new = null;
+                            certificate.Address = certificate.Address_new;
+                            certificate.Address_new = null;
+                            certificate.IdentityDocumentSerie = certificate.IdentityDocumentSerie_new;
+                            certificate.IdentityDocumentSerie_new = null;
+                            certificate.IdentityDocumentNum = certificate.IdentityDocumentNum_new;
+                            certificate.IdentityDocumentNum_new = null;
+                            certificate.IdentityDocumentTypeCode = certificate.IdentityDocumentTypeCode_new;
+                            certificate.IdentityDocumentTypeCode_new = null;
+                            certificate.IdentityDocumentIssueDate = certificate.IdentityDocumentIssueDate_new;
+                            certificate.IdentityDocumentIssueDate_new = null;
+                            certificate.IdentityDocumentIssued = certificate.IdentityDocumentIssued_new;
+                            certificate.IdentityDocumentIssued_new = null;
+                            certificate.IsTemp = certificate.IsTemp_new;
+                            certificate.IsTemp_new = null;
+                            certificate.Serie = certificate.Serie_new;
+                            certificate.Serie_new = null;
+                            certificate.Number = certificate.Number_new;
+                            certificate.Number_new = null;
+                            certificate.OperationDate = certificate.OperationDate_new;
+                            certificate.OperationDate_new = null;
+                            certificate.EndDate = certificate.EndDate_new;
+                            certificate.EndDate_new = null;
+                            certificate.InspectorateName = certificate.InspectorateName_new;
+                            certificate.InspectorateName_new = null;
                             
-                            val.AI = val.AI_new;
-                            val.AI_new = null;
-                            val.AII = val.AII_new;
-                            val.AII_new = null;
-                            val.AIII = val.AIII_new;
-                            val.AIII_new = null;
-                            val.AIV = val.AIV_new;
-                            val.AIV_new = null;
-                            val.B = val.B_new;
-                            val.B_new = null;
-                            val.C = val.C_new;
-                            val.C_new = null;
-                            val.D = val.D_new;
-                            val.D_new = null;
-                            val.E = val.E_new;
-                            val.E_new = null;
-                            val.F = val.F_new;
-                            val.F_new = null;
+                            certificate.AI = certificate.AI_new;
+                            certificate.AI_new = null;
+                            certificate.AII = certificate.AII_new;
+                            certificate.AII_new = null;
+                            certificate.AIII = certificate.AIII_new;
+                            certificate.AIII_new = null;
+                            certificate.AIV = certificate.AIV_new;
+                            certificate.AIV_new = null;
+                            certificate.B = certificate.B_new;
+                            certificate.B_new = null;
+                            certificate.C = certificate.C_new;
+                            certificate.C_new = null;
+                            certificate.D = certificate.D_new;
+                            certificate.D_new = null;
+                            certificate.E = certificate.E_new;
+                            certificate.E_new = null;
+                            certificate.F = certificate.F_new;
+                            certificate.F_new = null;
                             
-                            val.SpecialNotes = val.SpecialNotes_new;
-                            val.SpecialNotes_new = null;
+                            certificate.SpecialNotes = certificate.SpecialNotes_new;
+                            certificate.SpecialNotes_new = null;
                         }
                         // Status 4 writes an error entry. There is at most one entry per record
                         // for the "Certificate" table, and it is reused and overwritten on each
                         // failure.
-                        if (val.ConfirmStatus == 4)
+                        if (certificate.ConfirmStatus == 4)
                         {
                             USMTError error = uow.DbSet<USMTError>().FirstOrDefault(x => x.RecordId == docLongId && x.TableName == "Certificate");
                             if (error == null)
@@ -127,31 +127,31 @@ namespace IS.DaldeNia.Platform.DAL.Common
                             }
                             error.TableName = "Certificate";
                             error.RecordId = docLongId;
-                            error.PersonName = val.Surname + " " + val.Firstname + " " + val.Middlename;
-                            error.Data = "Удостоверение: " + val.Serie + " " + val.NumberText;
+                            error.PersonName = certificate.Surname + " " + certificate.Firstname + " " + certificate.Middlename;
+                            error.Data = "Удостоверение: " + certificate.Serie + " " + certificate.NumberText;
                             error.OperationType = "Выдача/замена";
-                            error.OperationDate = val.OperationDate;
+                            error.OperationDate = certificate.OperationDate;
                             // The error results are fetched again for every failed record. All
                             // error messages for this record are joined, and each one ends with ";
                             // ".
-                            List<object[]> errRes = GetResults(connection, sessionId, 2);
-                            string err = "";
-                            foreach (object[] errItem in errRes)
+                            List<object[]> errorRows = GetResults(connection, sessionId, 2);
+                            string errorText = "";
+                            foreach (object[] errorRow in errorRows)
                             {
-                                string errorDocId = errItem[0] != null ? errItem[0].ToString() : "";
-                                errorDocId = (new Regex("[^\\d]")).Replace(errorDocId, "");
+                                string errorRowKey = errorRow[0] != null ? errorRow[0].ToString() : "";
+                                errorRowKey = (new Regex("[^\\d]")).Replace(errorRowKey, "");
                                 // An error row without digits in its id throws here, as the main
                                 // loop does.
-                                if (long.Parse(errorDocId) == docLongId)
+                                if (long.Parse(errorRowKey) == docLongId)
                                 {
-                                    err += errItem[4] != null ? errItem[4].ToString() + "; " : "";
+                                    errorText += errorRow[4] != null ? errorRow[4].ToString() + "; " : "";
                                 }
                             }
-                            error.ErrorText = err;
+                            error.ErrorText = errorText;
                             error.UsmtExportDate = DateTime.Now;
                             // The error status is always 3, whatever the record's status.
                             error.Status = 3;
-                            error.Inspectorate_Id = val.Inspectorate_Id;
+                            error.Inspectorate_Id = certificate.Inspectorate_Id;
                         }
                         // The save happens inside the loop, so each record's changes and its error
                         // entry are stored before the next result is read.

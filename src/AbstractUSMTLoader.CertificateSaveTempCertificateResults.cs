@@ -21,30 +21,30 @@ namespace IS.DaldeNia.Platform.DAL.Common
                     // Error entries are upserted by record id and table name, so a record has at
                     // most one "Certificate" entry. A repeated failure overwrites that entry
                     // instead of adding another.
-                    var oldE = uow.DbSet<USMTError>().FirstOrDefault(x => x.RecordId == num_Doc && x.TableName == "Certificate");
-                    if (oldE == null)
+                    var usmtError = uow.DbSet<USMTError>().FirstOrDefault(x => x.RecordId == num_Doc && x.TableName == "Certificate");
+                    if (usmtError == null)
                     {
-                        oldE = new USMTError();
-                        uow.DbSet<USMTError>().Add(oldE);
+                        usmtError = new USMTError();
+                        uow.DbSet<USMTError>().Add(usmtError);
                     }
 
-                    oldE.TableName = "Certificate";
-                    oldE.RecordId = num_Doc;
+                    usmtError.TableName = "Certificate";
+                    usmtError.RecordId = num_Doc;
                     // Descriptive fields are filled only when view data is present. Otherwise an
                     // existing entry keeps its old person, data and operation values.
                     if (data != null)
                     {
-                        oldE.PersonName = data.Surname + " " + data.Firstname + " " + data.Middlename;
-                        oldE.Data = "Удостоверение: " + data.Serie + " " + data.NumberText;
-                        oldE.OperationType = "Выдача/замена";
-                        oldE.OperationDate = data.OperationDate;
+                        usmtError.PersonName = data.Surname + " " + data.Firstname + " " + data.Middlename;
+                        usmtError.Data = "Удостоверение: " + data.Serie + " " + data.NumberText;
+                        usmtError.OperationType = "Выдача/замена";
+                        usmtError.OperationDate = data.OperationDate;
                     }
-                    oldE.UsmtExportDate = DateTime.Now;
+                    usmtError.UsmtExportDate = DateTime.Now;
                     // Entries written here get status 0. Entries written from registry results
                     // below get status 3.
-                    oldE.Status = 0;
-                    oldE.ErrorText = errorText;
-                    oldE.Inspectorate_Id = data.Inspectorate_Id;
+                    usmtError.Status = 0;
+                    usmtError.ErrorText = errorText;
+                    usmtError.Inspectorate_Id = data.Inspectorate_Id;
                 }
 
                 // This is decided before oldUsmtItem may be replaced by oldItemReal. An entity
@@ -386,40 +386,40 @@ namespace IS.DaldeNia.Platform.DAL.Common
                             // Error entries for temporary licences are keyed by the
                             // "TempCertificate" table name. This keeps them separate from
                             // "Certificate" entries that have the same record id.
-                            var oldE = uow.DbSet<USMTError>().FirstOrDefault(x => x.RecordId == Num_Doc && x.TableName == "TempCertificate");
-                            if (oldE == null)
+                            var usmtError = uow.DbSet<USMTError>().FirstOrDefault(x => x.RecordId == Num_Doc && x.TableName == "TempCertificate");
+                            if (usmtError == null)
                             {
-                                oldE = new USMTError();
-                                uow.DbSet<USMTError>().Add(oldE);
+                                usmtError = new USMTError();
+                                uow.DbSet<USMTError>().Add(usmtError);
                             }
 
-                            oldE.TableName = "TempCertificate";
-                            oldE.RecordId = Num_Doc;
-                            oldE.PersonName = oldTempCertificate.Surname + " " + oldTempCertificate.Firstname + " " + oldTempCertificate.Middlename;
-                            oldE.Data = "Удостоверение: " + oldTempCertificate.Serie + " " + oldTempCertificate.NumberText;
-                            oldE.OperationType = "Выдача/замена";
-                            oldE.OperationDate = oldTempCertificate.OperationDate;
+                            usmtError.TableName = "TempCertificate";
+                            usmtError.RecordId = Num_Doc;
+                            usmtError.PersonName = oldTempCertificate.Surname + " " + oldTempCertificate.Firstname + " " + oldTempCertificate.Middlename;
+                            usmtError.Data = "Удостоверение: " + oldTempCertificate.Serie + " " + oldTempCertificate.NumberText;
+                            usmtError.OperationType = "Выдача/замена";
+                            usmtError.OperationDate = oldTempCertificate.OperationDate;
                             // The second result set is read again for every erroneous record, and
                             // the whole set is scanned each time. Only rows whose digit-only id
                             // equals this record's id add to the text.
-                            var results1 = GetResults(connection, sessionId, 2);
-                            string ErrText = "";
-                            foreach (var row1 in results1)
+                            var errorRows = GetResults(connection, sessionId, 2);
+                            string errorText = "";
+                            foreach (var errorRow in errorRows)
                             {
-                                var Num_Doc1_str = row1[0] != null ? row1[0].ToString() : "";
-                                Num_Doc1_str = new Regex("[^\\d]").Replace(Num_Doc1_str, "");
-                                if (long.Parse(Num_Doc1_str) == Num_Doc)
+                                var errorRowKey = errorRow[0] != null ? errorRow[0].ToString() : "";
+                                errorRowKey = new Regex("[^\\d]").Replace(errorRowKey, "");
+                                if (long.Parse(errorRowKey) == Num_Doc)
                                 {
                                     // Messages are joined with "; " in row order. Example: "bad
                                     // serie" and "no date" give "bad serie; no date; ". A null
                                     // message adds nothing.
-                                    ErrText += row1[4] != null ? row1[4].ToString() + "; " : "";
+                                    errorText += errorRow[4] != null ? errorRow[4].ToString() + "; " : "";
                                 }
                             }
-                            oldE.ErrorText = ErrText;
-                            oldE.UsmtExportDate = DateTime.Now;
-                            oldE.Status = 3;
-                            oldE.Inspectorate_Id = oldTempCertificate.Inspectorate_Id;
+                            usmtError.ErrorText = errorText;
+                            usmtError.UsmtExportDate = DateTime.Now;
+                            usmtError.Status = 3;
+                            usmtError.Inspectorate_Id = oldTempCertificate.Inspectorate_Id;
                         }
 
                         // Changes are saved once per processed row, so records handled earlier

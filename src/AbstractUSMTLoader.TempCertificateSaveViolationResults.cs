@@ -266,80 +266,80 @@ namespace IS.DaldeNia.Platform.DAL.Common
         {
             foreach (object[] row in GetResults(connection, sessionId, 1))
             {
-                string stringa;
+                string recordKey;
                 // Every non-digit is stripped from the record key before parsing. For example,
                 // "AB-00123" becomes 123. A key with no digits, or a null key, leaves an empty
                 // string, and long.Parse throws on it.
-                stringa = row[0] != null ? row[0].ToString() : "";
-                System.Text.RegularExpressions.Regex rgx1 = new System.Text.RegularExpressions.Regex("[^\\d]");
-                stringa = rgx1.Replace(stringa, "");
-                long num_Doc = long.Parse(stringa);
+                recordKey = row[0] != null ? row[0].ToString() : "";
+                System.Text.RegularExpressions.Regex nonDigits = new System.Text.RegularExpressions.Regex("[^\\d]");
+                recordKey = nonDigits.Replace(recordKey, "");
+                long num_Doc = long.Parse(recordKey);
                 // Column 4 is cast directly to int and column 3 to bool?. A result row of any
                 // other shape throws an InvalidCastException.
-                int error = (int)row[4];
-                bool? conf = (bool?)row[3];
+                int resultStatus = (int)row[4];
+                bool? isError = (bool?)row[3];
                 // Only result codes 3 and 4 are acted on. Rows with any other code leave the local
                 // record untouched.
-                if (error == 4 || error == 3)
+                if (resultStatus == 4 || resultStatus == 3)
                 {
-                    var asd = uow.DbSet<USMTReportFederalAdministrativeViolationSet>().FirstOrDefault(x => x.Id == num_Doc);
-                    if (asd != null)
+                    var violation = uow.DbSet<USMTReportFederalAdministrativeViolationSet>().FirstOrDefault(x => x.Id == num_Doc);
+                    if (violation != null)
                     {
                         // When a flag is present it decides the status: true maps to
                         // TransferError, false to IsConfirm. Without a flag, the raw result code
                         // (3 or 4) is stored as the status.
-                        if (conf.HasValue)
+                        if (isError.HasValue)
                         {
-                            asd.ConfirmStatus = conf.Value ? (int)USMTRecordConfirmStatus.TransferError : (int)USMTRecordConfirmStatus.IsConfirm;
+                            violation.ConfirmStatus = isError.Value ? (int)USMTRecordConfirmStatus.TransferError : (int)USMTRecordConfirmStatus.IsConfirm;
                         }
                         else
-                            asd.ConfirmStatus = error;
+                            violation.ConfirmStatus = resultStatus;
 
                         // The success date moves only when the record ends up confirmed, so it
                         // keeps the time of the last confirmed transfer.
-                        if (asd.ConfirmStatus == (int)USMTRecordConfirmStatus.IsConfirm)
-                            asd.LastSuccessfulTransferDate = DateTime.Now;
-                        if (asd.ConfirmStatus == (int)USMTRecordConfirmStatus.TransferError)
+                        if (violation.ConfirmStatus == (int)USMTRecordConfirmStatus.IsConfirm)
+                            violation.LastSuccessfulTransferDate = DateTime.Now;
+                        if (violation.ConfirmStatus == (int)USMTRecordConfirmStatus.TransferError)
                         {
                             // As with certificates, one error row is kept per record under the
                             // "AdmViolation" table name and is reused on a repeat failure.
-                            USMTError error1 = uow.DbSet<USMTError>().FirstOrDefault(x => x.RecordId == num_Doc && x.TableName == "AdmViolation");
-                            if (error1 == null)
+                            USMTError usmtError = uow.DbSet<USMTError>().FirstOrDefault(x => x.RecordId == num_Doc && x.TableName == "AdmViolation");
+                            if (usmtError == null)
                             {
-                                error1 = new USMTError();
-                                uow.DbSet<USMTError>().Add(error1);
+                                usmtError = new USMTError();
+                                uow.DbSet<USMTError>().Add(usmtError);
                             }
-                            error1.TableName = "AdmViolation";
-                            error1.RecordId = num_Doc;
-                            error1.PersonName = asd.PersonName;
-                            error1.Data = "Протокол: " + asd.ProtocolSerie + " " + asd.ProtocolNumber;
-                            error1.OperationType = "Протокол";
-                            error1.OperationDate = asd.ProtocolCreatingDatetime;
+                            usmtError.TableName = "AdmViolation";
+                            usmtError.RecordId = num_Doc;
+                            usmtError.PersonName = violation.PersonName;
+                            usmtError.Data = "Протокол: " + violation.ProtocolSerie + " " + violation.ProtocolNumber;
+                            usmtError.OperationType = "Протокол";
+                            usmtError.OperationDate = violation.ProtocolCreatingDatetime;
                             // Result set 2 is fetched again for every failed record and scanned in
                             // full. Its messages are matched to this record by the same
                             // digit-stripping of column 0.
-                            List<object[]> results = GetResults(connection, sessionId, 2);
+                            List<object[]> errorRows = GetResults(connection, sessionId, 2);
                             string errors = "";
-                            foreach (object[] row1 in results)
+                            foreach (object[] errorRow in errorRows)
                             {
-                                string stringa1;
-                                stringa1 = row1[0] != null ? row1[0].ToString() : "";
-                                System.Text.RegularExpressions.Regex rgx2 = new System.Text.RegularExpressions.Regex("[^\\d]");
-                                stringa1 = rgx2.Replace(stringa1, "");
-                                if (long.Parse(stringa1) == num_Doc)
+                                string errorRowKey;
+                                errorRowKey = errorRow[0] != null ? errorRow[0].ToString() : "";
+                                System.Text.RegularExpressions.Regex errorRowNonDigits = new System.Text.RegularExpressions.Regex("[^\\d]");
+                                errorRowKey = errorRowNonDigits.Replace(errorRowKey, "");
+                                if (long.Parse(errorRowKey) == num_Doc)
                                 {
                                     // The messages are joined with "; " after each one, so for
                                     // example "A; B; ". Rows with a null message add nothing, so
                                     // the result is empty if no message matches.
-                                    errors += row1[4] != null ? row1[4].ToString() + "; " : "";
+                                    errors += errorRow[4] != null ? errorRow[4].ToString() + "; " : "";
                                 }
                             }
-                            error1.ErrorText = errors;
-                            error1.UsmtExportDate = DateTime.Now;
+                            usmtError.ErrorText = errors;
+                            usmtError.UsmtExportDate = DateTime.Now;
                             // The error row's status uses the confirmation-status enum, not a
                             // separate error-status type.
-                            error1.Status = (int)USMTRecordConfirmStatus.IsConfirm;
-                            error1.Inspectorate_Id = asd.Inspectorate_Id;
+                            usmtError.Status = (int)USMTRecordConfirmStatus.IsConfirm;
+                            usmtError.Inspectorate_Id = violation.Inspectorate_Id;
                         }
                         // Saves once per matched record. This includes records whose status was
                         // set to a raw code and that got no error row.

@@ -93,22 +93,22 @@ namespace IS.DaldeNia.Platform.DAL.Common
         /// </summary>
         private void UpdateUSMTSpecialDocument(UnitOfWorkPlatform uow, SqlConnection connection, Guid sessionId)
         {
-            var lisUSMTErrorData = GetResults(connection, sessionId, 1);
-            foreach (var d in lisUSMTErrorData)
+            var statusRows = GetResults(connection, sessionId, 1);
+            foreach (var statusRow in statusRows)
             {
-                var strNumDoc = d[0] != null ? d[0].ToString() : "";
+                var strNumDoc = statusRow[0] != null ? statusRow[0].ToString() : "";
                 // Every non-digit is stripped before parsing, so an empty or all-letter first
                 // column leaves an empty string and Int64.Parse throws, which ends the whole
                 // status update for this session.
-                strNumDoc = new Regex("[^\\d]").Replace(strNumDoc, "");
+                strNumDoc = new Regex("[^\\statusRow]").Replace(strNumDoc, "");
                 var numDoc = Int64.Parse(strNumDoc);
 
-                var result = (int)d[4];
-                var result1 = (bool?)d[3];
+                var resultStatus = (int)statusRow[4];
+                var isError = (bool?)statusRow[3];
 
                 // Only result codes 3 and 4 are acted on; rows with any other code in the fifth
                 // column are skipped and leave the stored record unchanged.
-                if ((result != 4) && (result != 3)) continue;
+                if ((resultStatus != 4) && (resultStatus != 3)) continue;
 
                 var usmtRecord = uow.DbSet<USMTReportFederalSpecialDocumentSet>()
                                 .FirstOrDefault(x => x.Id == numDoc);
@@ -117,10 +117,10 @@ namespace IS.DaldeNia.Platform.DAL.Common
                 // When the fourth column is present it decides the status: true means ERROR and
                 // false means OK. Only when it is null is the raw result code (3 or 4) stored as
                 // the status.
-                if (result1 != null)
-                    usmtRecord.ConfirmStatus = result1.Value ? USMT_CONFIRM_STATUS.ERROR : USMT_CONFIRM_STATUS.OK;
+                if (isError != null)
+                    usmtRecord.ConfirmStatus = isError.Value ? USMT_CONFIRM_STATUS.ERROR : USMT_CONFIRM_STATUS.OK;
                 else
-                    usmtRecord.ConfirmStatus = result;
+                    usmtRecord.ConfirmStatus = resultStatus;
 
                 if (usmtRecord.ConfirmStatus == USMT_CONFIRM_STATUS.OK)
                 {
@@ -145,17 +145,17 @@ namespace IS.DaldeNia.Platform.DAL.Common
                     // The second result set is fetched again for every rejected record, and its
                     // rows are matched to this record by their digits-only first column. All
                     // matching messages are joined, each followed by "; ".
-                    var lisUSMTErrorSpecialDocument = GetResults(connection, sessionId, 2);
+                    var errorRows = GetResults(connection, sessionId, 2);
                     var errorDescription = "";
-                    foreach (var j in lisUSMTErrorSpecialDocument)
+                    foreach (var errorRow in errorRows)
                     {
-                        var strNumAdmD = j[0] != null ? j[0].ToString() : "";
-                        strNumAdmD = new Regex("[^\\d]").Replace(strNumAdmD, "");
+                        var errorRowKey = errorRow[0] != null ? errorRow[0].ToString() : "";
+                        errorRowKey = new Regex("[^\\statusRow]").Replace(errorRowKey, "");
 
                         // This parse throws on a row whose first column has no digits, in the same
                         // way as the outer loop.
-                        if (Int64.Parse(strNumAdmD) != numDoc) continue;
-                        errorDescription += (j[4] != null ? j[4].ToString() + "; " : "");
+                        if (Int64.Parse(errorRowKey) != numDoc) continue;
+                        errorDescription += (errorRow[4] != null ? errorRow[4].ToString() + "; " : "");
                     }
                     usmtError.ErrorText = errorDescription;
                     usmtError.UsmtExportDate = DateTime.Now;
