@@ -148,17 +148,17 @@ namespace IS.DaldeNia.Platform.DAL.Common
                     }
 
                     Expression body = param;
-                    var prop2 = type.GetProperty(propertyNames[0]);
-                    var propertyType = prop2.PropertyType;
+                    var propertyInfo = type.GetProperty(propertyNames[0]);
+                    var propertyType = propertyInfo.PropertyType;
                     Expression predicateBody = Expression.Equal(Expression.Constant(true), Expression.Constant(true));
                     for (int i = 1; i < propertyNames.Length; i++)
                     {
                         body = Expression.Property(body, propertyNames[i - 1]);
-                        prop2 = propertyType.GetProperty(propertyNames[i]);
-                        propertyType = prop2.PropertyType;
+                        propertyInfo = propertyType.GetProperty(propertyNames[i]);
+                        propertyType = propertyInfo.PropertyType;
                         predicateBody = Expression.AndAlso(predicateBody, Expression.NotEqual(body, Expression.Constant(null)));
                     }
-                    Expression propExpr = Expression.Property(body, prop2);
+                    Expression propExpr = Expression.Property(body, propertyInfo);
 
 
                     if (propertyType != typeof(bool) && propertyType != typeof(DateTime) && propertyType != typeof(bool?) && propertyType != typeof(DateTime?))
@@ -204,8 +204,8 @@ namespace IS.DaldeNia.Platform.DAL.Common
                     }
                     else if (propertyType.Name == "Boolean")
                     {
-                        bool bolColumn = bool.Parse(value);
-                        propExpr = Expression.Equal(propExpr, Expression.Constant(bolColumn));
+                        bool boolValue = bool.Parse(value);
+                        propExpr = Expression.Equal(propExpr, Expression.Constant(boolValue));
                     }
                     else
                     {

@@ -61,7 +61,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
     {
       if (searchBy != null && searchBy.Count > 0)
       {
-        var hasKeyMethodName = "Where";
+        var whereMethodName = "Where";
         Type t = typeof(T);
         ParameterExpression parameterX = Expression.Parameter(t, "x");
 
@@ -77,20 +77,20 @@ namespace IS.DaldeNia.Platform.DAL.Common
           string typeCondition = TypeTableFilterConsts.CONTAINS;
           if (keyValueType.Key != null)
             typeCondition = keyValueType.Value;
-          string[] stroks = prop.Key.Split('.');
+          string[] pathParts = prop.Key.Split('.');
           string searchValue = prop.Value.Value;
-          PropertyInfo propInfo = t.GetProperty(stroks[0]);
+          PropertyInfo propInfo = t.GetProperty(pathParts[0]);
           Expression propertyName = parameterX;
-          Type typeProperty = t.GetProperty(stroks[0]).PropertyType;
+          Type typeProperty = t.GetProperty(pathParts[0]).PropertyType;
 
           Expression expressionBegin = Expression.Equal(Expression.Constant(true), Expression.Constant(true));
           // Each step into a navigation property adds a not-null test before the member is read,
           // so "A.B.C" only matches rows where A and A.B exist.
-          for (int i = 1; i < stroks.Length; i++)
+          for (int i = 1; i < pathParts.Length; i++)
           {
-            propertyName = Expression.Property(propertyName, stroks[i - 1]);
+            propertyName = Expression.Property(propertyName, pathParts[i - 1]);
             typeProperty = propInfo.PropertyType;
-            propInfo = typeProperty.GetProperty(stroks[i]);
+            propInfo = typeProperty.GetProperty(pathParts[i]);
             expressionBegin = Expression.AndAlso(
                 expressionBegin,
                 Expression.NotEqual(propertyName, Expression.Constant(null))
@@ -101,8 +101,8 @@ namespace IS.DaldeNia.Platform.DAL.Common
           if (propInfo.PropertyType != typeof(bool) && propInfo.PropertyType != typeof(DateTime)
             && propInfo.PropertyType != typeof(bool?) && propInfo.PropertyType != typeof(DateTime?))
           {
-            double tempDate;
-            bool isNumericValue = double.TryParse(searchValue, out tempDate);
+            double numericValue;
+            bool isNumericValue = double.TryParse(searchValue, out numericValue);
             // Relational comparison needs a non-string property and a numeric value; EMPTY and
             // NOT_EMPTY take this branch whatever the value.
             bool isNumericAndSimleCompare = propInfo.PropertyType != typeof(string) && isNumericValue || typeCondition.Equals(TypeTableFilterConsts.EMPTY, StringComparison.OrdinalIgnoreCase) || typeCondition.Equals(TypeTableFilterConsts.NOT_EMPTY, StringComparison.OrdinalIgnoreCase);
@@ -154,11 +154,11 @@ namespace IS.DaldeNia.Platform.DAL.Common
             else
             {
               // bool.Parse accepts only "true" or "false", ignoring case; any other text throws.
-              bool isBoolien = bool.Parse(searchValue);
+              bool boolValue = bool.Parse(searchValue);
               if (propInfo.PropertyType == typeof(bool?))
-                property = Expression.Equal(property, Expression.Constant(isBoolien, typeof(bool?)));
+                property = Expression.Equal(property, Expression.Constant(boolValue, typeof(bool?)));
               else
-                property = Expression.Equal(property, Expression.Constant(isBoolien));
+                property = Expression.Equal(property, Expression.Constant(boolValue));
             }
           }
 
@@ -180,7 +180,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
         var parameter = Expression.Parameter(typeof(IQueryable<T>), "list");
         var selector = Expression.Call(
             typeof(Queryable),
-            hasKeyMethodName,
+            whereMethodName,
             new[] { typeof(T) }, // Необходимо указать типы обобщенного метода.
             parameter, exp);    // Параметры метода расширения.
                                 //компиляция и выполнение выражения
@@ -195,8 +195,8 @@ namespace IS.DaldeNia.Platform.DAL.Common
     /// </summary>
     public static decimal SumDynamic<T>(this IQueryable<T> list, SummaryQueryParam summaryParam) where T : Core.Data.DomainObject
     {
-      var hasKeyMethodName = "Sum";
-      var hasKeyMethodName2 = "Count";
+      var sumMethodName = "Sum";
+      var countName = "Count";
       Type keyType;
 
       var parameter = Expression.Parameter(typeof(IQueryable<T>), "list");
@@ -209,7 +209,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
 
         MethodCallExpression selector = Expression.Call(
             typeof(Queryable),
-            hasKeyMethodName,
+            sumMethodName,
             new[] { typeof(T) }, // Необходимо указать типы обобщенного метода.
             parameter, propertyWithConditionsVisibility);    // Параметры метода расширения.
 
@@ -231,9 +231,9 @@ namespace IS.DaldeNia.Platform.DAL.Common
 
         return 0;
       }
-      else if (!string.IsNullOrWhiteSpace(summaryParam.Name) && !summaryParam.Name.Equals(hasKeyMethodName2) && summaryParam.SummaryType == SummaryType.Simple)
+      else if (!string.IsNullOrWhiteSpace(summaryParam.Name) && !summaryParam.Name.Equals(countName) && summaryParam.SummaryType == SummaryType.Simple)
         return 0;
-      else if (!string.IsNullOrWhiteSpace(summaryParam.Name) && summaryParam.Name.Equals(hasKeyMethodName2) && summaryParam.SummaryType == SummaryType.Simple)
+      else if (!string.IsNullOrWhiteSpace(summaryParam.Name) && summaryParam.Name.Equals(countName) && summaryParam.SummaryType == SummaryType.Simple)
         return Queryable.Count(list);
       else
         return 0;
@@ -241,13 +241,13 @@ namespace IS.DaldeNia.Platform.DAL.Common
 
     static KeyValuePair<string, bool> GetColumnDescendingPair(string sortString, string defaultSortString)
     {
-      string[] temp = null;
+      string[] sortParts = null;
       // A sort string from the client containing "undefined" is treated as absent.
       if (!string.IsNullOrWhiteSpace(sortString) && sortString.IndexOf("undefined") == -1)
-        temp = sortString.Split(':');
+        sortParts = sortString.Split(':');
       else
-        temp = defaultSortString.Split(':');
-      return new KeyValuePair<string, bool>(temp[0], (temp.Count() > 1) && (temp[1] == "true"));
+        sortParts = defaultSortString.Split(':');
+      return new KeyValuePair<string, bool>(sortParts[0], (sortParts.Count() > 1) && (sortParts[1] == "true"));
     }
 
     /// <summary>
@@ -261,25 +261,25 @@ namespace IS.DaldeNia.Platform.DAL.Common
     {
       Type t = typeof(T);
       ParameterExpression parameterX = Expression.Parameter(t, "x");
-      string[] stroks = propertyName.Split('.');
-      Expression strokStart = parameterX;
-      Expression strok = Expression.Equal(Expression.Constant(true), Expression.Constant(true));
+      string[] pathParts = propertyName.Split('.');
+      Expression pathExpression = parameterX;
+      Expression notNullCondition = Expression.Equal(Expression.Constant(true), Expression.Constant(true));
       // Walks a dotted path; every intermediate object must be non-null and a nullable leaf must
       // have a value, otherwise the default below is returned.
-      PropertyInfo propInfo = t.GetProperty(stroks[0]);
+      PropertyInfo propInfo = t.GetProperty(pathParts[0]);
 
-      Type type = t.GetProperty(stroks[0]).PropertyType;
-      for (int i = 1; i < stroks.Length; i++)
+      Type type = t.GetProperty(pathParts[0]).PropertyType;
+      for (int i = 1; i < pathParts.Length; i++)
       {
-        strokStart = Expression.Property(strokStart, stroks[i - 1]);
-        propInfo = type.GetProperty(stroks[i]);
+        pathExpression = Expression.Property(pathExpression, pathParts[i - 1]);
+        propInfo = type.GetProperty(pathParts[i]);
         type = propInfo.PropertyType;
-        strok = Expression.AndAlso(
-                strok,
-                Expression.NotEqual(strokStart, Expression.Constant(null))
+        notNullCondition = Expression.AndAlso(
+                notNullCondition,
+                Expression.NotEqual(pathExpression, Expression.Constant(null))
               );
       }
-      var property = Expression.MakeMemberAccess(strokStart, propInfo);
+      var property = Expression.MakeMemberAccess(pathExpression, propInfo);
       object valueTypeNull;
       // Strings fall back to "", other value types to default(T), so the conditional has one type
       // on both branches.
@@ -290,7 +290,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
         valueTypeNull = MakeNullableDefault(type);
         // Nullable leaves are unwrapped to Value; a row with no value sorts or sums as the
         // underlying default, e.g. 0 for int?.
-        strok = Expression.AndAlso(strok, Expression.Property(property, "HasValue"));
+        notNullCondition = Expression.AndAlso(notNullCondition, Expression.Property(property, "HasValue"));
         property = Expression.Property(property, "Value");
 
         type = Nullable.GetUnderlyingType(type);
@@ -301,14 +301,14 @@ namespace IS.DaldeNia.Platform.DAL.Common
         valueTypeNull = null;
 
 
-      strok = Expression.Condition(
-          strok,
+      notNullCondition = Expression.Condition(
+          notNullCondition,
           property,
           Expression.Constant(valueTypeNull)
           );
       keyType = type;
       Type delegateType = typeof(Func<,>).MakeGenericType(t, type);
-      return Expression.Lambda(delegateType, strok, parameterX);
+      return Expression.Lambda(delegateType, notNullCondition, parameterX);
     }
 
     /// <summary>

@@ -169,25 +169,25 @@ namespace IS.DaldeNia.Platform.DAL.Common
 
         public List<Payment> GetByPaymentDocumentId(long paymentDocument_Id)
         {
-            var result = DbSet
+            var documentPayments = DbSet
                 .Include(x => x.PaidAction)
                 .Where(x => x.PaymentDocument_Id == paymentDocument_Id)
                 .ToList();
-            List<Payment> result1 = new List<Payment>();
-            foreach (var y in result)
+            List<Payment> payments = new List<Payment>();
+            foreach (var payment in documentPayments)
             {
-                if (y.PaidAction != null)
+                if (payment.PaidAction != null)
                 {
                     // Each payment is returned as the instance held in its charge's Payment
                     // collection, found by Id; payments without a charge are left out.
-                    foreach (var z in new PaidActionDAO(_unitOfWork).GetById(y.PaidAction.Id).Payment)
+                    foreach (var chargePayment in new PaidActionDAO(_unitOfWork).GetById(payment.PaidAction.Id).Payment)
                     {
-                        if (z.Id == y.Id)
-                            result1.Add(z);
+                        if (chargePayment.Id == payment.Id)
+                            payments.Add(chargePayment);
                     }
                 }
             }
-            return result1;
+            return payments;
         }
 
         public List<Payment> GetPayntedPaymentStubRange(DateTime dateStart, DateTime dateEnd)

@@ -16,11 +16,8 @@ namespace IS.DaldeNia.Platform.DAL.Common
 		/// </summary>
 		public Region Get(int code)
 		{
-			System.Data.Entity.IDbSet<Region> rhh = DbSet;
-			Region r = rhh
+			return DbSet
 					.FirstOrDefault(x => x.Code == code && x.IsActive == true);
-
-			return r;
 		}
 
 		public Region GetByName(string name)
