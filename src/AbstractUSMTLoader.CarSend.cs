@@ -1147,8 +1147,8 @@ namespace IS.DaldeNia.Platform.DAL.Common
                                 ExecCommand(cmd, connSession, num_Doc, num_Doc2);
 
                                 #region Документы, подтверждающие право собственности на ТС
-                                string od = data.OwnershipDocument;
-                                if (string.IsNullOrWhiteSpace(od))
+                                string ownershipDocumentXml = data.OwnershipDocument;
+                                if (string.IsNullOrWhiteSpace(ownershipDocumentXml))
                                 {
                                     cmd = new SqlCommand("Zsp_Tech28", connection);
                                     AddParameter(cmd, "sizeArray", 0);
@@ -1160,15 +1160,15 @@ namespace IS.DaldeNia.Platform.DAL.Common
                                     // With no resolver, the stored XML cannot pull in external
                                     // DTDs or entities.
                                     xml.XmlResolver = null;
-                                    xml.LoadXml(od);
+                                    xml.LoadXml(ownershipDocumentXml);
                                     // Zsp_Tech28 declares the number of item elements before the
                                     // Zsp_Tech28Arr rows are sent, one for each item.
-                                    XmlNodeList sbor = xml.GetElementsByTagName("item");
+                                    XmlNodeList itemNodes = xml.GetElementsByTagName("item");
                                     cmd = new SqlCommand("Zsp_Tech28", connection);
-                                    AddParameter(cmd, "sizeArray", sbor.Count);
+                                    AddParameter(cmd, "sizeArray", itemNodes.Count);
                                     ExecCommand(cmd, connSession, num_Doc, num_Doc2);
 
-                                    foreach (var el in sbor)
+                                    foreach (var el in itemNodes)
                                     {
                                         // Each item holds fields separated by "|#|": document
                                         // type, number, issuer and date. An item with fewer than
@@ -1197,8 +1197,8 @@ namespace IS.DaldeNia.Platform.DAL.Common
                                 #endregion
 
                                 #region Агрегаты
-                                string ag = data.AggregateDocument;
-                                if (string.IsNullOrWhiteSpace(ag))
+                                string aggregateDocumentXml = data.AggregateDocument;
+                                if (string.IsNullOrWhiteSpace(aggregateDocumentXml))
                                 {                                        
                                     cmd = new SqlCommand("Zsp_Tech29", connection);
                                     AddParameter(cmd, "motorKWnew", null); //мощность двигателя КПП согласно документу, кВт
@@ -1211,18 +1211,18 @@ namespace IS.DaldeNia.Platform.DAL.Common
                                 {
                                     var xml = new XmlDocument();
                                     xml.XmlResolver = null;
-                                    xml.LoadXml(ag);
-                                    XmlNodeList sbor = xml.GetElementsByTagName("item");
+                                    xml.LoadXml(aggregateDocumentXml);
+                                    XmlNodeList itemNodes = xml.GetElementsByTagName("item");
 
                                     cmd = new SqlCommand("Zsp_Tech29", connection);
                                     AddParameter(cmd, "motorKWnew", null); //мощность двигателя КПП согласно документу, кВт
                                     AddParameter(cmd, "motorHPnew", null); //мощность двигателя КПП согласно документу, л.с.
                                     AddParameter(cmd, "motorVolume", null); //объем двигателя КПП согласно документу, м3
-                                    AddParameter(cmd, "sizeArray", sbor.Count);
+                                    AddParameter(cmd, "sizeArray", itemNodes.Count);
                                     ExecCommand(cmd, connSession, num_Doc, num_Doc2);
 
 
-                                    foreach (var el in sbor)
+                                    foreach (var el in itemNodes)
                                     {
                                         // Aggregate items need five fields: type, kind of
                                         // document, number, issuer and date.
