@@ -271,7 +271,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
                 bool? isError = (bool?)item[3];
                 // Only rows whose reported status is 3 or 4 are processed. Rows with any other
                 // status are skipped, and nothing is saved for them.
-                if (confirmStatus == 4 || confirmStatus == 3)
+                if (confirmStatus == USMT_CONFIRM_STATUS.ERROR || confirmStatus == USMT_CONFIRM_STATUS.OK)
                 {
                     // A reply for an id with no matching temporary-registration record is ignored
                     // silently.
@@ -283,20 +283,20 @@ namespace IS.DaldeNia.Platform.DAL.Common
                         // when the flag is null. So a row reported as 4 with isError = false
                         // ends up as 3.
                         if (isError.HasValue)
-                            tempreg.ConfirmStatus = isError.Value ? 4 : 3;
+                            tempreg.ConfirmStatus = isError.Value ? USMT_CONFIRM_STATUS.ERROR : USMT_CONFIRM_STATUS.OK;
                         else
                             tempreg.ConfirmStatus = confirmStatus;
 
                         // The code treats 3 as the accepted outcome, so only that status stamps
                         // the transfer date. It uses local time from DateTime.Now.
-                        if (tempreg.ConfirmStatus == 3)
+                        if (tempreg.ConfirmStatus == USMT_CONFIRM_STATUS.OK)
                             tempreg.LastSuccessfulTransferDate = DateTime.Now;
                         // Pending edits are held in the *_new columns until the registry accepts
                         // them. On acceptance each value is copied into its main column and the
                         // pending column is cleared. A null *_new value is copied as well, so it
                         // overwrites the main column with null. Records created as New never pass
                         // through this block.
-                        if (tempreg.ConfirmStatus == 3 && tempreg.RecordEditType == USMTRecordEditType.Edit)
+                        if (tempreg.ConfirmStatus == USMT_CONFIRM_STATUS.OK && tempreg.RecordEditType == USMTRecordEditType.Edit)
                         {
                             // The assignment must come before clearing each pair, or the pending
                             // value is lost. A field added to the edit flow needs its own pair
@@ -413,7 +413,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
                         //Отступление от принципа ПЛЕС.
                         //Работа с ошибками происходит в виде прямой вставки/обновления выравнивая себя в транзакции
                         //Причина: Логика по работе с ошибками пересекается с действиями в транзакции (очень много). Так если делать по основному принципу, пришлось бы делать несколько версий SaveChanges с динамическим созданием TransactionScope
-                        if (tempreg.ConfirmStatus == 4)
+                        if (tempreg.ConfirmStatus == USMT_CONFIRM_STATUS.ERROR)
                         {
                             // There is at most one error row per record and table name. It is
                             // reused on each rejection, so ErrorText and the export date are

@@ -39,7 +39,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
 
                 // Only statuses 3 and 4 are acted on; rows with any other status are parsed and
                 // then skipped.
-                if (operStatus == 3 || operStatus == 4)
+                if (operStatus == USMT_CONFIRM_STATUS.OK || operStatus == USMT_CONFIRM_STATUS.ERROR)
                 {
                     // The record must match both the operation number and the car id; if none
                     // exists the row is ignored without an error entry.
@@ -51,7 +51,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
                       // forces 3, even when the status column says otherwise.
                       if (createError.HasValue)
                         {
-                          carSet.ConfirmStatus = createError.Value ? 4 : 3;
+                          carSet.ConfirmStatus = createError.Value ? USMT_CONFIRM_STATUS.ERROR : USMT_CONFIRM_STATUS.OK;
                         }
                         else
                         {
@@ -59,9 +59,9 @@ namespace IS.DaldeNia.Platform.DAL.Common
                         }
                         // The transfer date is local time and is set only on acceptance, so a
                         // rejected record keeps its last good date.
-                        if (carSet.ConfirmStatus == 3)
+                        if (carSet.ConfirmStatus == USMT_CONFIRM_STATUS.OK)
                             carSet.LastSuccessfulTransferDate = DateTime.Now;
-                        if(carSet.ConfirmStatus == 3) {
+                        if(carSet.ConfirmStatus == USMT_CONFIRM_STATUS.OK) {
                             // Pending values are applied only for edit records; other edit types
                             // keep their _new fields untouched.
                             switch(carSet.RecordEditType){
@@ -223,7 +223,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
                         // A rejected record gets at most one error entry per operation number for
                         // the car table; an existing entry is reused and overwritten rather than
                         // duplicated.
-                        if (carSet.ConfirmStatus == 4)
+                        if (carSet.ConfirmStatus == USMT_CONFIRM_STATUS.ERROR)
                         {
                             USMTError usmtError = uow.DbSet<USMTError>().FirstOrDefault(x => x.RecordId == numDoc && x.TableName == "Car");
                             if (usmtError == null)

@@ -65,11 +65,11 @@ namespace IS.DaldeNia.Platform.DAL.Common
                     // overwritten with 4 at the end when hasError is set.
                     if (fromExpert)
                     {
-                        oldUsmtItem.ConfirmStatus = 3;
+                        oldUsmtItem.ConfirmStatus = USMT_CONFIRM_STATUS.OK;
                     }
                     else
                     {
-                        oldUsmtItem.ConfirmStatus = 0;
+                        oldUsmtItem.ConfirmStatus = USMT_CONFIRM_STATUS.NEW;
                     }
                     //список полей для связи с ТС
                     oldUsmtItem.VIN = data.VIN;
@@ -193,7 +193,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
 
                     // Any incoming change resets confirmation to 0, even if the record was
                     // confirmed before, so the edit is reviewed again.
-                    oldUsmtItem.ConfirmStatus = 0;
+                    oldUsmtItem.ConfirmStatus = USMT_CONFIRM_STATUS.NEW;
                     oldUsmtItem.RecordEditType = USMTRecordEditType.Edit;
                 }
 
@@ -378,7 +378,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
                 // would let those values overwrite it.
                 if (hasError) //прогружаются со статусом ошибка
                 {
-                    oldUsmtItem.ConfirmStatus = 4;
+                    oldUsmtItem.ConfirmStatus = USMT_CONFIRM_STATUS.ERROR;
                 }
             }
             catch (Exception ex)

@@ -180,7 +180,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
                                 // below. The comparison and the save still need the previous data.
                                 oldset = set;
                                 // если есть полная выгрузка, но с ошибкой, то удаляем и считаем запись новой
-                                if (set != null  && set.RecordEditType== USMTRecordEditType.New && set.ConfirmStatus== 4)
+                                if (set != null  && set.RecordEditType== USMTRecordEditType.New && set.ConfirmStatus== USMT_CONFIRM_STATUS.ERROR)
                                     set = null;
 
                                 // флаг новая ли запись
@@ -330,7 +330,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
                                     {
                                         // A record is skipped only if its earlier send was not
                                         // status 4 and the rebuilt object equals the saved one.
-                                        if ( oldset.ConfirmStatus != 4 &&
+                                        if ( oldset.ConfirmStatus != USMT_CONFIRM_STATUS.ERROR &&
                                             UsmtObjectsEqual(oldset, CreateCarFromView(data, identityDocSerie, identityDocNumber)))
                                         {
                                             // A skipped row still moves the high-water update

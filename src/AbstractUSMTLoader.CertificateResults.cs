@@ -33,7 +33,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
                 
                 // Only results with status 3 or 4 are applied. Any other status leaves the record
                 // untouched.
-                if (confirmStatus == 4 || confirmStatus == 3)
+                if (confirmStatus == USMT_CONFIRM_STATUS.ERROR || confirmStatus == USMT_CONFIRM_STATUS.OK)
                 {
                     USMTReportFederalCertificateSet certificate = uow.DbSet<USMTReportFederalCertificateSet>().FirstOrDefault(x => x.Id == docLongId);
                     if (certificate != null)
@@ -43,7 +43,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
                         // sets 4 and false sets 3. Only a null flag keeps the result's own status.
                         if (isError.HasValue)
                         {
-                            certificate.ConfirmStatus = (isError.Value == true) ? 4 : 3;
+                            certificate.ConfirmStatus = (isError.Value == true) ? USMT_CONFIRM_STATUS.ERROR : USMT_CONFIRM_STATUS.OK;
                         }
                         else
                         {
@@ -52,14 +52,14 @@ namespace IS.DaldeNia.Platform.DAL.Common
                         
                         // Status 3 is the confirmed outcome here. It stamps the transfer date and
                         // promotes pending edits.
-                        if (certificate.ConfirmStatus == 3)
+                        if (certificate.ConfirmStatus == USMT_CONFIRM_STATUS.OK)
                         {
                             certificate.LastSuccessfulTransferDate = DateTime.Now;
                         }
                         // Each pending "_new" value is copied over the current one and then
                         // cleared, so a repeated result for the same record cannot apply it twice.
                         // A null pending value also overwrites the current value with null.
-                        if (certificate.ConfirmStatus == 3 && certificate.RecordEditType == AbstractUSMTLoader.USMTRecordEditType.Edit)
+                        if (certificate.ConfirmStatus == USMT_CONFIRM_STATUS.OK && certificate.RecordEditType == AbstractUSMTLoader.USMTRecordEditType.Edit)
                         {
                             certificate.Surname = certificate.Surname_new;
                             certificate.Surname_new = null;
@@ -117,7 +117,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
                         // Status 4 writes an error entry. There is at most one entry per record
                         // for the "Certificate" table, and it is reused and overwritten on each
                         // failure.
-                        if (certificate.ConfirmStatus == 4)
+                        if (certificate.ConfirmStatus == USMT_CONFIRM_STATUS.ERROR)
                         {
                             USMTError error = uow.DbSet<USMTError>().FirstOrDefault(x => x.RecordId == docLongId && x.TableName == "Certificate");
                             if (error == null)

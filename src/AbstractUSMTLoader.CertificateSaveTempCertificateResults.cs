@@ -61,11 +61,11 @@ namespace IS.DaldeNia.Platform.DAL.Common
                     // otherwise 0.
                     if (fromExpert)
                     {
-                        oldUsmtItem.ConfirmStatus = 3;
+                        oldUsmtItem.ConfirmStatus = USMT_CONFIRM_STATUS.OK;
                     }
                     else
                     {
-                        oldUsmtItem.ConfirmStatus = 0;
+                        oldUsmtItem.ConfirmStatus = USMT_CONFIRM_STATUS.NEW;
                     }
 
                     oldUsmtItem.Surname = data.Surname;
@@ -127,7 +127,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
                     oldUsmtItem.E_new = data.E;
                     oldUsmtItem.F_new = data.F;
                     oldUsmtItem.SpecialNotes_new = data.SpecialNotes;
-                    oldUsmtItem.ConfirmStatus = 0;
+                    oldUsmtItem.ConfirmStatus = USMT_CONFIRM_STATUS.NEW;
                     oldUsmtItem.RecordEditType = USMTRecordEditType.Edit;
                 }
 
@@ -178,7 +178,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
                 // the 0 or 3 assigned above.
                 if (hasError)
                 {
-                    oldUsmtItem.ConfirmStatus = 4;
+                    oldUsmtItem.ConfirmStatus = USMT_CONFIRM_STATUS.ERROR;
                 }
             }
             catch (Exception ex)
@@ -294,7 +294,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
 
                 // Only rows with result status 3 or 4 are applied. Rows with any other status
                 // leave the temporary licence untouched.
-                if (status == 4 || status == 3)
+                if (status == USMT_CONFIRM_STATUS.ERROR || status == USMT_CONFIRM_STATUS.OK)
                 {
                     // The registry result is matched to a temporary licence by its numeric id. If
                     // no licence has that id, the row is skipped without an error entry.
@@ -307,7 +307,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
                         // null flag lets the status from the row (3 or 4) stand.
                         if (hasError.HasValue)
                         {
-                            oldTempCertificate.ConfirmStatus = hasError.Value ? 4 : 3;
+                            oldTempCertificate.ConfirmStatus = hasError.Value ? USMT_CONFIRM_STATUS.ERROR : USMT_CONFIRM_STATUS.OK;
                         }
                         else
                         {
@@ -316,7 +316,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
                         // Status 3 is the only path that stamps the successful transfer date and
                         // promotes pending values. This check runs after the status is assigned,
                         // so it sees the final status for this row.
-                        if (oldTempCertificate.ConfirmStatus == 3)
+                        if (oldTempCertificate.ConfirmStatus == USMT_CONFIRM_STATUS.OK)
                         {
                             oldTempCertificate.LastSuccessfulTransferDate = DateTime.Now;
 
@@ -381,7 +381,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
 
                         // The status is 3 or 4 at this point, so a record takes either the
                         // promotion branch above or this error branch, never both.
-                        if (oldTempCertificate.ConfirmStatus == 4)
+                        if (oldTempCertificate.ConfirmStatus == USMT_CONFIRM_STATUS.ERROR)
                         {
                             // Error entries for temporary licences are keyed by the
                             // "TempCertificate" table name. This keeps them separate from

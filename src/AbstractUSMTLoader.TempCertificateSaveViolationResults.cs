@@ -280,7 +280,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
                 bool? isError = (bool?)row[3];
                 // Only result codes 3 and 4 are acted on. Rows with any other code leave the local
                 // record untouched.
-                if (resultStatus == 4 || resultStatus == 3)
+                if (resultStatus == USMT_CONFIRM_STATUS.ERROR || resultStatus == USMT_CONFIRM_STATUS.OK)
                 {
                     var violation = uow.DbSet<USMTReportFederalAdministrativeViolationSet>().FirstOrDefault(x => x.Id == num_Doc);
                     if (violation != null)

@@ -108,7 +108,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
 
                 // Only result codes 3 and 4 are acted on; rows with any other code in the fifth
                 // column are skipped and leave the stored record unchanged.
-                if ((resultStatus != 4) && (resultStatus != 3)) continue;
+                if ((resultStatus != USMT_CONFIRM_STATUS.ERROR) && (resultStatus != USMT_CONFIRM_STATUS.OK)) continue;
 
                 var usmtRecord = uow.DbSet<USMTReportFederalSpecialDocumentSet>()
                                 .FirstOrDefault(x => x.Id == numDoc);

@@ -198,7 +198,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
                                                 // An unchanged record is skipped unless its last
                                                 // send failed (ConfirmStatus 4). A failed record is
                                                 // always resent, even if its data has not changed.
-                                                if (oldUsmtItem.ConfirmStatus != 4 && UsmtObjectsEqual(
+                                                if (oldUsmtItem.ConfirmStatus != USMT_CONFIRM_STATUS.ERROR && UsmtObjectsEqual(
                                                     oldUsmtItem,
                                                     CreateAdministrativeViolationFromView(data)))
                                                 {
@@ -543,11 +543,11 @@ namespace IS.DaldeNia.Platform.DAL.Common
                     // and edited records start at 0, which means awaiting confirmation.
                     if (fromExpert)
                     {
-                        oldUsmtItem.ConfirmStatus = 3;
+                        oldUsmtItem.ConfirmStatus = USMT_CONFIRM_STATUS.OK;
                     }
                     else
                     {
-                        oldUsmtItem.ConfirmStatus = 0;
+                        oldUsmtItem.ConfirmStatus = USMT_CONFIRM_STATUS.NEW;
                     }
                     oldUsmtItem.RecordEditType = USMTRecordEditType.New;
                     uow.DbSet<USMTReportFederalAdministrativeViolationSet>().Add(oldUsmtItem);
@@ -555,7 +555,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
                 else
                 {
                     oldUsmtItem.RecordEditType = USMTRecordEditType.Edit;
-                    oldUsmtItem.ConfirmStatus = 0;
+                    oldUsmtItem.ConfirmStatus = USMT_CONFIRM_STATUS.NEW;
                 }
                 ((DomainObject)oldUsmtItem).Id = num_Doc;
                 oldUsmtItem.PersonGroup_Id = data.PersonGroup_Id;
@@ -609,7 +609,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
                 oldUsmtItem.Inspectorate_Id = data.Inspectorate_Id;
                 if (hasError)
                 {
-                    oldUsmtItem.ConfirmStatus = 4;
+                    oldUsmtItem.ConfirmStatus = USMT_CONFIRM_STATUS.ERROR;
                 }
             }
             catch (Exception ex)
