@@ -103,7 +103,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
 
             //отправка
             var unitOfWorkGlobal = new UnitOfWorkPlatform();
-            var uploadOption = new PlatformRegionOptionDAO(unitOfWorkGlobal).Get(229L);
+            var uploadOption = new PlatformRegionOptionDAO(unitOfWorkGlobal).Get((long)PlatformRegionOptions.USMTRecordDeletion);
             //проверим что нет необработанных в МСХ удаленных записей
             if ((uploadOption.ValueData != USMTNameLastUploadConst.Loader && new PlatformUSMTDeletedRecordsViewDAO(new UnitOfWorkPlatform()).CountCerteficateDeleteInProcessing() == 0) || (uploadOption.ValueData == USMTNameLastUploadConst.Loader && countCertificateDelete == 0))
             {
@@ -291,7 +291,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
                                         recordOldFix = recordOld;
 
                                         //Если статус 4 и был признак новая запись, отправляем как новую
-                                        if (recordOld != null && recordOld.RecordEditType == USMTRecordEditType.New && recordOld.ConfirmStatus == 4)
+                                        if (recordOld != null && recordOld.RecordEditType == USMTRecordEditType.New && recordOld.ConfirmStatus == USMT_CONFIRM_STATUS.ERROR)
                                         {
                                             recordOld = null;
                                         }
@@ -314,7 +314,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
                                                 recordOld = null;
                                                 try
                                                 {
-                                                    deletedRecord.Status = 6;
+                                                    deletedRecord.Status = (int)StatusUSMTDeleted.Resolved;
                                                     unitOfWorkTest.SaveChanges();
                                                 }
                                                 catch (Exception e)
@@ -390,7 +390,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
                                                 // the comparison throws, the whole package fails
                                                 // through the outer catch, which deletes its
                                                 // session.
-                                                if (recordOldFix.ConfirmStatus != 4 && UsmtObjectsEqual(recordOldFix, CreateCertificateFromView(certificateView, serie, number), new[] { "CreatedFromTempCertificate" }))
+                                                if (recordOldFix.ConfirmStatus != USMT_CONFIRM_STATUS.ERROR && UsmtObjectsEqual(recordOldFix, CreateCertificateFromView(certificateView, serie, number), new[] { "CreatedFromTempCertificate" }))
                                                 {
                                                     //отправлять не нужно, перескакиваем на следующую запись
                                                     if (!maxSendedTimestampUdos.HasValue || maxSendedTimestampUdos < certificateView.UpdateTimestamp)

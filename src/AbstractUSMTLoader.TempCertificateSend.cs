@@ -391,7 +391,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
                                         // A new record whose previous upload failed (ConfirmStatus
                                         // 4) cannot be rolled back. It is sent as new again, not
                                         // as an edit of values the federal side never accepted.
-                                        if (reportFederalTempCertificateSet != null && reportFederalTempCertificateSet.RecordEditType == USMTRecordEditType.New && reportFederalTempCertificateSet.ConfirmStatus == 4)
+                                        if (reportFederalTempCertificateSet != null && reportFederalTempCertificateSet.RecordEditType == USMTRecordEditType.New && reportFederalTempCertificateSet.ConfirmStatus == USMT_CONFIRM_STATUS.ERROR)
                                         {
                                             //Это новая запись, в предыдущей выгрузке данные не загрузились и мы не можем их откатить, не затираем предыдущие данные
                                             reportFederalTempCertificateSet = null;
@@ -422,7 +422,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
 
                                                     try
                                                     {
-                                                        deleteRecord.Status = 6;
+                                                        deleteRecord.Status = (int)StatusUSMTDeleted.Resolved;
                                                         unitOfWorkPlatform2.SaveChanges();
                                                     }
                                                     catch (Exception ex)
@@ -510,7 +510,7 @@ namespace IS.DaldeNia.Platform.DAL.Common
                                                 // rejected (ConfirmStatus 4) and nothing but the
                                                 // ignored CreatedFromCertificate differs from what
                                                 // was sent.
-                                                if (reportFederalTempCertificateSetOld.ConfirmStatus != 4 &&
+                                                if (reportFederalTempCertificateSetOld.ConfirmStatus != USMT_CONFIRM_STATUS.ERROR &&
                                                     UsmtObjectsEqual(reportFederalTempCertificateSetOld,
                                                         CreateTempCertificateFromView(certificateFromExpert, serieTemp, numberTemp), new[] { "CreatedFromCertificate" }))
                                                 {
