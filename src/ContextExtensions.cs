@@ -16,7 +16,6 @@ namespace IS.DaldeNia.Platform.DAL.Common
             var oldtableName = regex.Match(sql).Groups["table"].Value.Trim();
             if (oldtableName == "[dbo].[OperationSet]")
             {
-                sql = context.Set<T>().ToString();
                 var regex1 = new Regex(@"INNER JOIN (?<table>.*) AS");
                 oldtableName = regex1.Match(sql).Groups["table"].Value.Trim();
             }
