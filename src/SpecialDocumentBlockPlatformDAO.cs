@@ -118,13 +118,13 @@ namespace IS.DaldeNia.Platform.DAL.Common
         /// <returns>Список найденных договоров \ согласий</returns>
         public List<Core.Data.SpecialDocument> GetActiveSpecialDocument(List<long?> statusesList, long subtypeId, long Inspectorate_Id, long? block_Id = null)
         {
-            // A state is kept if it is the newest of its document, where newest means no other
-            // state has a later ChangeDate or the same ChangeDate with a higher state Level. When
-            // block_Id is given, every state of documents on that block also passes, so older
-            // states of those documents are returned too.
+            // Without block_Id a state is kept if it is the newest of its document, where newest
+            // means no other state has a later ChangeDate or the same ChangeDate with a higher
+            // state Level. When block_Id is given, every state of documents on that block passes
+            // instead, so their history is returned and no other document's.
             var lastRecords =
             _unitOfWork.DbSet<SpecialDocumentState>().AsNoTracking()
-              .Where(x => (x.SpecialDocument.SpecialDocumentBlock_Id == block_Id || !x.SpecialDocument.SpecialDocumentState.Any(y => y.ChangeDate > x.ChangeDate || (y.ChangeDate == x.ChangeDate && y.SpecialDocumentStateType.Level > x.SpecialDocumentStateType.Level))))
+              .Where(x => ((block_Id != null && x.SpecialDocument.SpecialDocumentBlock_Id == block_Id) || (block_Id == null && !x.SpecialDocument.SpecialDocumentState.Any(y => y.ChangeDate > x.ChangeDate || (y.ChangeDate == x.ChangeDate && y.SpecialDocumentStateType.Level > x.SpecialDocumentStateType.Level)))))
               .Where(x => x.Inspector.Inspectorate.Id == Inspectorate_Id)
               .Where(x => x.SpecialDocument.SpecialDocumentBlock.Subtype.Id == subtypeId)
             //отбираем по статусу
