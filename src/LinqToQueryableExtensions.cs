@@ -206,6 +206,10 @@ namespace IS.DaldeNia.Platform.DAL.Common
       if (!string.IsNullOrWhiteSpace(summaryParam.Name) && summaryParam.SummaryType == SummaryType.Complex)
       {
         Expression propertyWithConditionsVisibility = GetSortExpression<T>(summaryParam.Name, out keyType); //x.Name
+        // The database sums no rows to NULL, so the sum is taken over the nullable type and an
+        // empty query gives 0.
+        var sumSelector = (LambdaExpression)propertyWithConditionsVisibility;
+        propertyWithConditionsVisibility = Expression.Lambda(Expression.Convert(sumSelector.Body, typeof(Nullable<>).MakeGenericType(keyType)), sumSelector.Parameters);
 
         MethodCallExpression selector = Expression.Call(
             typeof(Queryable),
@@ -214,20 +218,20 @@ namespace IS.DaldeNia.Platform.DAL.Common
             parameter, propertyWithConditionsVisibility);    // Параметры метода расширения.
 
         if (keyType.Equals(typeof(int)))
-          return Expression.Lambda<Func<IQueryable<T>, int>>(selector, parameter)
+          return Expression.Lambda<Func<IQueryable<T>, int?>>(selector, parameter)
                 .Compile()
-                .Invoke(list);
+                .Invoke(list) ?? 0;
 
         // Converting a double sum to decimal throws OverflowException beyond decimal's range.
         if (keyType.Equals(typeof(double)))
-          return (decimal)Expression.Lambda<Func<IQueryable<T>, double>>(selector, parameter)
+          return (decimal)(Expression.Lambda<Func<IQueryable<T>, double?>>(selector, parameter)
                 .Compile()
-                .Invoke(list);
+                .Invoke(list) ?? 0);
 
         if (keyType.Equals(typeof(decimal)))
-          return Expression.Lambda<Func<IQueryable<T>, decimal>>(selector, parameter)
+          return Expression.Lambda<Func<IQueryable<T>, decimal?>>(selector, parameter)
                 .Compile()
-                .Invoke(list);
+                .Invoke(list) ?? 0;
 
         return 0;
       }
